@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public enum Languages { English, Vietnamese, Japanese };
+
+[System.Serializable]
+public struct ListLanguage
+{
+
+    public SystemLanguage Language;
+}
