@@ -31,6 +31,7 @@ public class EnemyController : TankController {
 	/// Reaching the target despawns the tank.
 	/// </summary>
 	public void TankMove(Transform target){
+		this.target = target;
 		gameObject.transform.DOMove (target.position, currTankSpeed)
 			.SetEase (Ease.Linear)
 			.OnComplete(() => {

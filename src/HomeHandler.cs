@@ -421,10 +421,8 @@ public class HomeHandler : MonoBehaviour
             ListBulletInfo[i] = LanguageModel.Instance.getText("_BULLET_INFO_" + i);
 
             ListGoldName[i] = LanguageModel.Instance.getText("_GOLD_NAME_" + i);
-            // The _GOLD_INFO_ key goes into ListGoldAbout and _GOLD_ABOUT_ into ListGoldInfo,
-            // crossed compared with the tank and bullet keys.
-            ListGoldAbout[i] = LanguageModel.Instance.getText("_GOLD_INFO_" + i);
-            ListGoldInfo[i] = LanguageModel.Instance.getText("_GOLD_ABOUT_" + i);
+            ListGoldAbout[i] = LanguageModel.Instance.getText("_GOLD_ABOUT_" + i);
+            ListGoldInfo[i] = LanguageModel.Instance.getText("_GOLD_INFO_" + i);
         }
 
         for (int i = 0; i < ListGiveName.Length; ++i)

@@ -281,6 +281,7 @@ public class PlayHandler : MonoBehaviour {
     /// <param name="hp">máu hiện có của player</param>
     protected void OnPlayerGetHit(float hp)
     {
+        Player_HP.fillAmount = hp / maxHP;
     }
 
     protected void OnUpdateCoin()

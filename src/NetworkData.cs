@@ -1,0 +1,5 @@
+public class NetworkData
+{
+    public string error;
+    public string data;
+}

@@ -1,0 +1,6 @@
+namespace Stores
+{
+    public class ModelTank
+    {
+    }
+}
