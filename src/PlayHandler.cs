@@ -325,8 +325,7 @@ public class PlayHandler : MonoBehaviour {
     /// </summary>
     void OnGameOver()
     {
-        SwitchUI_Play(UI.GAMEOVER);
-
+        isBestScore = false;
         // Wave and score records are checked separately; beating either one sets isBestScore and
         // saves that value to PlayerPrefs.
         if (GameState.highestWave < GameState.currWave)
@@ -341,6 +340,7 @@ public class PlayHandler : MonoBehaviour {
             GameState.highestScore = score;
             PlayerPrefs.SetInt("highestScore", GameState.highestScore);
         }
+        SwitchUI_Play(UI.GAMEOVER);
 
         lbl_Highest_Score_Number.text = "" + GameState.highestScore;
         lbl_Highest_Wave_Number.text = "" + GameState.highestWave;
