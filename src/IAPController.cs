@@ -114,10 +114,10 @@ public class IAPController : MonoBehaviour, IStoreListener {
             GameState.coin += 1000;
         } else if(string.Equals(args.purchasedProduct.definition.id, _noAds, StringComparison.Ordinal)) {
             Debug.Log(string.Format("ProcessPurchase: PASS. Product: '{0}'", args.purchasedProduct.definition.id));
+            AdMobHandler.Instance.OnHideBanner();
             AdMobHandler.Instance.isAds = 1;
             PlayerPrefs.SetInt("isAds", 1);
             PlayerPrefs.Save();
-            AdMobHandler.Instance.OnHideBanner();
         } else {
             Debug.Log(string.Format("ProcessPurchase: FAIL. Unrecognized product: '{0}'", args.purchasedProduct.definition.id));
         }
