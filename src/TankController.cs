@@ -24,6 +24,7 @@ public class TankController : MonoBehaviour {
 		this.RegisterListener (EVENT_ID.ON_CLEAR_TANK, (sender, param) => SimplePool.Despawn (gameObject));
 		this.RegisterListener (EVENT_ID.ON_STOP_GAME, (sender, param) => SimplePool.Despawn (gameObject));
 		this.RegisterListener (EVENT_ID.ON_REPLAY_GAME, (sender, param) => SimplePool.Despawn (gameObject));
+		this.RegisterListener (EVENT_ID.ON_PLAYER_RESPAWN, (sender, param) => SimplePool.Despawn (gameObject));
 	}
 
 	public void ResetHPBar(){

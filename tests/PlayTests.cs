@@ -137,7 +137,7 @@ public class PlayTests : GameTest
         Assert.Equal((10, 1, 1, 1), (GameState.coin, GameState.currAmmoRay3, GameState.currAmmoArtillery, GameState.currAmmoRocket));
     }
 
-    // Job 25: an escape ends the game with records; reviving needs the price in coins (too few: nothing), a death ends it again, replay, home.
+    // Job 25: an escape ends the game with records; reviving needs the price in coins (too few: nothing) and clears the road, a death ends it again, replay, home.
     [Fact]
     public void GameOverRecordsReviveReplayAndHome()
     {
@@ -149,8 +149,14 @@ public class PlayTests : GameTest
         Assert.Equal(("10", "1", "-50"), (P.lbl_Highest_Score_Number.text, P.lbl_Highest_Wave_Number.text, P.lbl_RevivalCoin.text));
         Assert.True(Logged("Not enought coin"));
         GameState.coin = 60;
+        Do("wait 5");
+        Assert.NotEmpty(Enemies());
         Do("click PlayHandler.btn_Respawn_Click");
         Assert.Equal((10, 10, false), (GameState.coin, PlayerPrefs.GetInt("coin"), GameState.isPauseGame));
+        Assert.Empty(Enemies());
+        Do("wait 8");
+        Assert.Equal((false, "0"), (GameState.isPauseGame, P.lbl_currentEnemy.text));
+        Assert.NotEmpty(Enemies());
         Player.ChangeHP(100);
         Do("wait 1");
         Assert.Equal((true, "-100"), (GameState.isPauseGame, P.lbl_RevivalCoin.text));
