@@ -1,5 +1,6 @@
 // The host's part of the start: sets up the scenes and runs one typed command at a time, as a player's taps would.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -41,9 +42,9 @@ public static class Game
                     break;
                 case "pause": Host.Pause(true); break;
                 case "resume": Host.Pause(false); break;
-                case "show": output = Show(); break;
+                case "show": output = arg == null ? Show() : ShowObject(command.Substring(command.IndexOf("show") + 4).Trim()); break;
                 case "quit": Host.Quit(); break;
-                default: return "commands: wait S, click Handler.method [name], press NAME, tap N, key space, pause, resume, show, quit";
+                default: return "commands: wait S, click Handler.method [name], press NAME, tap N, key space, pause, resume, show [NAME], quit";
             }
         }
         catch (Exception e) when (e is FormatException || e is ArgumentNullException) { return "bad argument: " + command; }
@@ -60,8 +61,8 @@ public static class Game
         if (handler == null) return "no live " + (dot > 0 ? target.Substring(0, dot) : target);
         var method = type.GetMethod(target.Substring(dot + 1), Type.EmptyTypes);
         if (method == null) return "no method " + target;
-        // The handler's own button object for btn_X_Click, if it holds one: no tap reaches it while hidden or its collider is off.
-        var own = type.GetField(method.Name.Replace("_Click", ""))?.GetValue(handler);
+        // The handler's own button object for btn_X_Click (or as OwnButton names it): no tap reaches it while hidden or its collider is off.
+        var own = type.GetField(OwnButton.TryGetValue(method.Name, out var field) ? field : method.Name.Replace("_Click", ""))?.GetValue(handler);
         if (own is Collider c && !c.enabled || own is GameObject g && !g.activeInHierarchy) return "off";
         var button = new GameObject(name ?? method.Name).AddComponent<UIButton>();
         EventDelegate.Set(button.onClick, (EventDelegate.Callback)Delegate.CreateDelegate(typeof(EventDelegate.Callback), handler, method));
@@ -70,6 +71,13 @@ public static class Game
         Object.Destroy(button.gameObject);
         return refused ? "refused" : "";
     }
+
+    // Buttons that their handler hides or disables under another name than btn_X.
+    static readonly Dictionary<string, string> OwnButton = new Dictionary<string, string>
+    {
+        ["RetryOnClick"] = "btn_Retry", ["btn_ShotRay3_Click"] = "Ray3Bullet_Collision", ["btn_ShotArtillery_Click"] = "ArtilleryBullet_Collision",
+        ["btn_ShotRocket_Click"] = "RocketBullet_Collision", ["btn_ActiveSkill_Click"] = "Skill_Collision",
+    };
 
     // The live object of that name, or the first button under it, gets the OnClick message.
     static string Press(string name)
@@ -104,6 +112,19 @@ public static class Game
         s.Append(F("language {0}, music {1}, sound {2}, control {3}", GameState.Language, GameState.volumeBGM, GameState.volumeSFX, GameState.control));
         foreach (var label in Object.FindObjectsOfType<UILabel>()) s.Append("\n  " + label.name + ": " + label.text.Replace("\n", "\\n"));
         return s.ToString();
+    }
+
+    // The first live object of that name: where it is, a widget's alpha, a texture's fill.
+    static string ShowObject(string name)
+    {
+        var g = GameObject.Find(name);
+        if (g == null) return "no live " + name;
+        var p = g.transform.position;
+        string s = F("{0}: at ({1:0.##}, {2:0.##}, {3:0.##})", name, p.x, p.y, p.z);
+        var widget = g.GetComponent<UIWidget>();
+        if (widget != null) s += F(", alpha {0:0.##}", widget.color.a);
+        if (widget is UITexture texture) s += F(", fill {0:0.##}", texture.fillAmount);
+        return s;
     }
 
     static string F(string format, params object[] args) => string.Format(CultureInfo.InvariantCulture, format, args);

@@ -2,6 +2,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 public static class Scenes
@@ -99,7 +100,7 @@ public static class Scenes
     {
         var play = Add<PlayHandler>("PlayHandler", Obj("UI Play", null, new Vector3(0, -500, 0)).transform);
         play.lbl_MessageNewWave = Add<UILabel>("lbl_MessageNewWave", play.transform);
-        play.lbl_MessageNewWave.gameObject.AddComponent<TweenAlpha>();
+        Fade(play.lbl_MessageNewWave.gameObject);
         play.SkillIcon = Obj("SkillIcon", play.transform).transform;
         for (int i = 0; i < PlayerSkills.Length; i++) Obj("SkillIcon" + i, play.SkillIcon);
         Fill(play);
@@ -150,6 +151,8 @@ public static class Scenes
         {
             var boss = Tank<BossController>("Boss" + i, ObjectsTag.Enemy, TANK_TYPE.BOSS, 10, 100, EnemyBullets, 5, true);
             boss.boss_type = (BOSS_TYPE)i;
+            // Angry bosses fire ArrayBullet[1] as artillery or rockets: a shell that explodes.
+            boss.ArrayBullet = new[] { EnemyBullets[(int)BULLET_TYPE.NORMAL], EnemyBullets[(int)BULLET_TYPE.ARTILLERY] };
             return boss.gameObject;
         }).ToArray();
 
@@ -256,12 +259,32 @@ public static class Scenes
             if (type != typeof(string)) for (int i = 0; i < array.Length; i++) array.SetValue(Part(mb, f.Name + i, type), i);
             f.SetValue(mb, array);
         }
+        // Out points lie off the screen (below it for the lower bars), and each window starts at its own.
+        var points = mb.GetType().GetFields().Where(f => f.FieldType == typeof(Transform)).ToDictionary(f => f.Name, f => (Transform)f.GetValue(mb));
+        foreach (var p in points.Where(p => p.Key.EndsWith("OutPoint") || p.Key.EndsWith("DownPoint")))
+        {
+            p.Value.localPosition = new Vector3(0, Regex.IsMatch(p.Key, "(?i)bottom|dock|table|bullet|skill|down") ? -1000 : 1000, 0);
+            var window = points.FirstOrDefault(w => !w.Key.EndsWith("Point") && Window(w.Key) == Window(p.Key)).Value;
+            if (window) window.position = p.Value.position;
+        }
+    }
+
+    // TitleWindow, BottomBar, BulletButton_Bar and their out points _titleOutPoint, _bottomBar_OutPoint, Bullet_OutPoint share a key.
+    static string Window(string name) => Regex.Replace(name.ToLower(), "_|bar|window|button|outpoint", "");
+
+    // An alpha tween fades its widget from full to 0.3.
+    static TweenAlpha Fade(GameObject g)
+    {
+        var tween = g.AddComponent<TweenAlpha>();
+        tween.to = 0.3f;
+        return tween;
     }
 
     static object Part(MonoBehaviour mb, string name, Type type)
     {
         var g = Obj(name, mb.transform);
-        return type == typeof(GameObject) ? g : type == typeof(Transform) ? g.transform : (object)g.AddComponent(type);
+        if (type == typeof(TweenAlpha)) g.AddComponent<UITexture>();
+        return type == typeof(GameObject) ? g : type == typeof(Transform) ? g.transform : type == typeof(TweenAlpha) ? Fade(g) : (object)g.AddComponent(type);
     }
 
     static void Off(MonoBehaviour mb, params string[] fields)

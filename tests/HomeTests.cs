@@ -27,26 +27,26 @@ public class HomeTests : GameTest
     public void HomeScreen()
     {
         Launch();
-        H.titleTweenAlpha.to = 0;
-        H.titleTweenAlpha.duration = 1000;
+        Assert.Equal(H._titleInPoint.position, H.TitleWindow.position);
         Click("HomeHandler.btn_Shop_Click");
         Assert.False(H.Play_Button.activeSelf);
-        H._titleInPoint.position = new Vector3(0, 9, 0);
+        Assert.Equal(H._titleOutPoint.position, H.TitleWindow.position);
         Click("HomeHandler.btn_CloseShop_Click");
         Assert.True(H.Play_Button.activeSelf);
-        Assert.Equal(new Vector3(0, 9, 0), H.TitleWindow.position);
+        Assert.Equal(H._titleInPoint.position, H.TitleWindow.position);
         int Sky() => Enumerable.Range(0, 4).OrderBy(i => -H.ListTextureBackground[i].color.a).First();
         int weather = 0;
+        float titleAlpha = 1;
         Do("wait 1");
         for (int i = 0, sky = Sky(); i < 4; i++)
         {
-            Do("wait 4");
+            for (int f = 0; f < 40; f++, titleAlpha = System.Math.Min(titleAlpha, H.titleTweenAlpha.value)) Do("wait 0.1");
             Assert.Equal((sky + 1) % 4, sky = Sky());
             Assert.True((!H.Rain.activeSelf || sky == 1) && (!H.Fog.activeSelf || sky == 0));
             weather |= (H.Rain.activeSelf ? 1 : 0) | (H.Fog.activeSelf ? 2 : 0);
         }
         Assert.Equal(3, weather);
-        Assert.True(H.titleTweenAlpha.value < 1);
+        Assert.True(titleAlpha < 1);
         Assert.Contains(Object.FindObjectsOfType<EnemyController>(), e => e.transform.position.z < Scenes.StartZ - 1 && Enumerable.Range(0, 5).Any(r => System.Math.Abs(e.transform.position.x - Scenes.RoadX(r)) < 0.01f));
     }
 

@@ -33,7 +33,6 @@ public class PlayTests : GameTest
         Assert.NotEmpty(Enemies());
         GameState.currTank = 2;
         Do("click HomeHandler.btn_Play_Click", "wait 0.1");
-        P.Bullet_InPoint.position = new Vector3(0, 9, 0);
         Do("wait 1.1");
         Assert.Empty(Enemies());
         Assert.Equal((Vector3.zero, true), (GameObject.Find("PlayerTank2").transform.position, P.SkillIcon.GetChild(2).gameObject.activeSelf));
@@ -175,7 +174,7 @@ public class PlayTests : GameTest
     public void PauseSettingsResumeAndHome()
     {
         Play();
-        var inPoint = P.PauseTable_InPoint.position = new Vector3(0, 9, 0);
+        var inPoint = P.PauseTable_InPoint.position;
         Do("click PlayHandler.btn_Pause_Click", "wait 5");
         Assert.Equal((0f, true), (Time.timeScale, GameState.isPauseGame));
         Assert.Equal(inPoint, P.PauseTable_Bar.position);

@@ -66,7 +66,12 @@ namespace UnityEngine
         public AnimationClip clip;
         long end;
         public bool isPlaying => Time.micro < end;
-        public bool Play() { end = Time.micro + Time.Micro(clip ? clip.length : 0); return clip; }
+        public bool Play()
+        {
+            Debug.Log("Animation.Play " + (clip ? clip.name : "none") + " on " + name);
+            end = Time.micro + Time.Micro(clip ? clip.length : 0);
+            return clip;
+        }
         public void Stop() => end = 0;
     }
 
