@@ -41,10 +41,10 @@ public static class Scenes
         Add<GameState>("GameState");
         Add<LanguageModel>("LanguageModel");
         var ads = Add<AdMobHandler>("AdMobHandler");
-        ads.Enable_Banner = ads.Enable_Interstitial = ads.Enable_RewardVideo = true;
-        ads.Android_Banner = ads.iOs_Banner = "banner";
-        ads.Android_Interstitial = ads.iOs_Interstitial = "interstitial";
-        ads.Android_RewardVideo = ads.iOs_RewardVideo = "rewardedVideo";
+        ads.Enable_Banner = ads.Enable_Interstitial = true;
+        ads.Android_Banner = "banner";
+        ads.Android_Interstitial = "interstitial";
+        ads.Android_RewardVideo = "rewardedVideo";
         Add<IAPController>("IAPController");
         var sdk = Add<SDKManager>("SDKManager");
         sdk.UI_Portrail = UI_Portrail;
@@ -66,7 +66,6 @@ public static class Scenes
         settings.ArraySound = Enum.GetNames(typeof(SOUND_TYPE)).Select(n => new AudioClip(n)).ToArray();
         Fill(settings);
         settings.BGM.clip = new AudioClip("BGM");
-        settings.BGM.loop = true;
         settings.SettingsWindow.SetActive(false);
 
         var roads = Enumerable.Range(0, 5).Select(i => Obj("Road" + i, null, new Vector3(RoadX(i), 0, 0)).transform).ToArray();
@@ -182,7 +181,6 @@ public static class Scenes
     {
         var explosion = Obj(side + "Explosion");
         explosion.AddComponent<SphereCollider>().radius = 3;
-        explosion.GetComponent<SphereCollider>().isTrigger = true;
         explosion.AddComponent<ExplosionController>().timer = 0.5f;
         return Enumerable.Range(0, 4).Select(t => Bullet(side + "Bullet_" + (BULLET_TYPE)t, tag, (BULLET_TYPE)t, force, time,
             t == (int)BULLET_TYPE.ROCKET ? 5 : t == (int)BULLET_TYPE.ARTILLERY ? 3 : 1, 0.5f, t >= (int)BULLET_TYPE.ARTILLERY ? explosion : null)).ToArray();
@@ -194,7 +192,6 @@ public static class Scenes
         g.tag = tag;
         g.AddComponent<Rigidbody>();
         var sphere = g.AddComponent<SphereCollider>();
-        sphere.isTrigger = true;
         sphere.radius = radius;
         var trail = g.AddComponent<TrailRenderer>();
         trail.time = 0.2f;
@@ -279,7 +276,6 @@ public static class Scenes
     static void Box(GameObject g, Vector3 center, Vector3 size)
     {
         var box = g.AddComponent<BoxCollider>();
-        box.isTrigger = true;
         box.center = center;
         box.size = size;
     }

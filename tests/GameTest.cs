@@ -5,7 +5,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using UnityEngine;
-using UnityEngine.Advertisements;
 using UnityEngine.Purchasing;
 using Xunit;
 
@@ -35,7 +34,6 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Data);
         StartServer();
         UnityPurchasing.TestPays = false;
-        Advertisement.TestResult = ShowResult.Finished;
         Game.Setup();
         UnityEngine.Random.InitState(7);
     }

@@ -207,7 +207,7 @@ public class LoadingTests : GameTest
     {
         string creative = Path.Combine(ServerData, "ads/creative.json");
         File.WriteAllText(creative, File.ReadAllText(creative).Replace("#1E90FF", "#1E90FF80")
-            .Replace("\"PlayVideo\":0,\"VideoUrl\":\"\"", "\"PlayVideo\":1,\"VideoUrl\":\"http:\\/\\/games.adnetwork.example\\/img\\/v.png\""));
+            .Replace("\"PlayVideo\":0,\"VideoUrl\":\"\"", "\"PlayVideo\":1,\"VideoUrl\":\"http:\\/\\/games.adnetwork.example\\/img\\/image.png\""));
         Launch();
         SDKManager.Instance.RequestShow();
         Assert.True(File.Exists(Local("DataCache/video.ogv")) && Live<PlayVideo>());

@@ -94,7 +94,6 @@ namespace UnityEngine
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
     }
 
@@ -111,14 +110,8 @@ namespace UnityEngine
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
-        // A direct child by name; a path with '/' goes down level by level.
-        public Transform Find(string name)
-        {
-            var t = this;
-            foreach (var part in name.Split('/'))
-                if ((t = t.children.FirstOrDefault(c => c.name == part)) is null) return null;
-            return t;
-        }
+        // A direct child by name.
+        public Transform Find(string name) => children.FirstOrDefault(c => c.name == name);
         public Transform FindChild(string name) => Find(name);
 
         public void SetParent(Transform parent, bool worldPositionStays = true)
@@ -154,7 +147,6 @@ namespace UnityEngine
         public Vector3 forward => rotation * Vector3.forward;
 
         public void Rotate(float xAngle, float yAngle, float zAngle) => localRotation = (localRotation * Quaternion.Euler(xAngle, yAngle, zAngle)).normalized;
-        public void Rotate(Vector3 eulers) => Rotate(eulers.x, eulers.y, eulers.z);
 
         public Vector3 TransformPoint(Vector3 p)
         {

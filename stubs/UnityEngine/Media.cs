@@ -1,26 +1,12 @@
 // Stands in for the Unity engine: textures, materials, audio, animation, trails, video, UI text, Social and the Android bridge; they hold their values and log what they would do.
-using System;
 
 namespace UnityEngine
 {
-    public class Texture : Object
-    {
-        public int width, height;
-    }
+    public class Texture : Object { }
 
     public class Texture2D : Texture
     {
         internal static readonly byte[] BlankPng = { 137, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 1, 0, 0, 0, 1, 8, 6, 0, 0, 0, 31, 21, 196, 137, 0, 0, 0, 11, 73, 68, 65, 84, 120, 156, 99, 96, 0, 2, 0, 0, 5, 0, 1, 122, 94, 171, 63, 0, 0, 0, 0, 73, 69, 78, 68, 174, 66, 96, 130 };
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-
-        // Reads a PNG's size; the pixels are not kept.
-        public bool LoadImage(byte[] data)
-        {
-            if (data == null || data.Length < 24 || data[0] != 137 || data[1] != 'P') return false;
-            width = data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19];
-            height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
-            return true;
-        }
     }
 
     public class Shader : Object
@@ -32,8 +18,6 @@ namespace UnityEngine
     public class Material : Object
     {
         public Shader shader;
-        public Texture mainTexture;
-        public Color color = Color.white;
         public Material(Shader shader) { this.shader = shader; }
     }
 
@@ -46,9 +30,7 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1;
-        public bool loop;
         public void Play() { Debug.Log("AudioSource.Play " + (clip ? clip.name : "none") + " volume " + volume); }
-        public void Stop() => Debug.Log("AudioSource.Stop " + (clip ? clip.name : "none"));
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1) =>
             Debug.Log("PlayClipAtPoint " + (clip ? clip.name : "none") + " at " + position + " volume " + volume);
     }
@@ -70,11 +52,7 @@ namespace UnityEngine
         public void Stop() => end = 0;
     }
 
-    public class Renderer : Component
-    {
-        public bool enabled = true;
-        public Material material;
-    }
+    public class Renderer : Component { }
 
     public class TrailRenderer : Renderer
     {
@@ -84,7 +62,6 @@ namespace UnityEngine
     public class AndroidJavaObject
     {
         public AndroidJavaObject(string className, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) => default;
         public T GetStatic<T>(string fieldName) => default;
         public T CallStatic<T>(string methodName, params object[] args) => default;
     }
@@ -94,29 +71,11 @@ namespace UnityEngine
         public AndroidJavaClass(string className) : base(className) { }
     }
 
-    // Sign-in to the platform's game service is refused; the UIs are logged.
+    // The platform's game service: its UIs are logged.
     public static class Social
     {
-        public static SocialPlatforms.ILocalUser localUser { get; } = new LocalUser();
         public static void ShowLeaderboardUI() => Debug.Log("Social.ShowLeaderboardUI");
         public static void ShowAchievementsUI() => Debug.Log("Social.ShowAchievementsUI");
-
-        class LocalUser : SocialPlatforms.ILocalUser
-        {
-            public bool authenticated => false;
-            public string userName => "";
-            public void Authenticate(Action<bool> callback) { Debug.Log("Social.localUser.Authenticate: refused"); callback?.Invoke(false); }
-        }
-    }
-}
-
-namespace UnityEngine.SocialPlatforms
-{
-    public interface ILocalUser
-    {
-        bool authenticated { get; }
-        string userName { get; }
-        void Authenticate(Action<bool> callback);
     }
 }
 

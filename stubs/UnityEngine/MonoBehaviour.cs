@@ -23,22 +23,18 @@ namespace UnityEngine
         internal bool awoken, started, on, held;
 
         public Coroutine StartCoroutine(IEnumerator routine) => Host.StartRoutine(this, routine, null);
-        public Coroutine StartCoroutine(string methodName, object value = null)
+        public Coroutine StartCoroutine(string methodName)
         {
             var m = Host.Method(GetType(), methodName);
             if (m.info == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            return Host.StartRoutine(this, (IEnumerator)m.info.Invoke(this, m.args == 0 ? null : new[] { value }), methodName);
+            return Host.StartRoutine(this, (IEnumerator)m.info.Invoke(this, null), methodName);
         }
         // By name it stops only the coroutines started by that name.
         public void StopCoroutine(string methodName) => Host.Stop(this, c => c.name == methodName);
-        public void StopCoroutine(IEnumerator routine) => Host.Stop(this, c => c.routine == routine);
-        public void StopCoroutine(Coroutine routine) => Host.Stop(this, c => c == routine);
         public void StopAllCoroutines() => Host.Stop(this, c => true);
 
         public void InvokeRepeating(string methodName, float time, float repeatRate) =>
             Host.invokes.Add(new Host.Invocation { owner = this, name = methodName, next = Time.micro + Time.Micro(time), rate = Time.Micro(repeatRate) });
-        public void CancelInvoke() => Host.invokes.RemoveAll(i => i.owner == (object)this);
-        public void CancelInvoke(string methodName) => Host.invokes.RemoveAll(i => i.owner == (object)this && i.name == methodName);
 
         public static void print(object message) => Debug.Log(message);
     }
@@ -71,7 +67,6 @@ namespace UnityEngine
         internal static bool fixedStep;
         internal static long Micro(float seconds) => (long)Math.Round(seconds * 1e6);
         public static float timeScale { get; set; } = 1;
-        public static float time => micro / 1e6f;
         public static float deltaTime => fixedStep ? fixedDeltaTime : delta / 1e6f;
         public static float fixedDeltaTime => 0.02f;
         public static float unscaledDeltaTime => 0.02f;
@@ -88,7 +83,6 @@ namespace UnityEngine
         internal static Vector3 nextPosition;
         public static Vector3 mousePosition { get; internal set; }
         public static bool GetKey(KeyCode key) => keys.Contains(key);
-        public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
         public static bool GetMouseButtonDown(int button) => button == 0 && mouse;
     }
 
@@ -135,7 +129,6 @@ namespace UnityEngine
 
         public static void Frame()
         {
-            if (inFrame) throw new InvalidOperationException("Host.Frame called inside a frame");
             inFrame = true;
             frameCount++;
             Time.delta = (long)Math.Round(20000 * Time.timeScale);
@@ -161,12 +154,7 @@ namespace UnityEngine
                     if (c.wait is WaitForSeconds ? Time.micro >= c.until : !(c.wait is Coroutine w) || w.done) Step(c);
                 }
                 foreach (var iv in invokes.ToArray())
-                    for (int n = 0; iv.owner && Time.micro >= iv.next && n < 100; n++)
-                    {
-                        iv.next = iv.rate > 0 ? iv.next + iv.rate : Time.micro + 1;
-                        Call(iv.owner, iv.name);
-                    }
-                Message("LateUpdate");
+                    for (; iv.owner && Time.micro >= iv.next; iv.next += iv.rate) Call(iv.owner, iv.name);
                 foreach (var c in routines.ToArray()) if (!c.done && c.wait is WaitForEndOfFrame) Step(c);
                 foreach (var o in doomed.ToArray()) DestroyNow(o);
                 doomed.Clear();
@@ -282,7 +270,6 @@ namespace UnityEngine
             if (c.done) return;
             if (!more) { c.done = true; return; }
             object y = c.routine.Current;
-            if (y is IEnumerator nested) y = c.owner.StartCoroutine(nested);
             c.wait = y;
             c.frame = frameCount;
             if (y is WaitForSeconds w) c.until = Time.micro + Time.Micro(w.seconds);
@@ -310,12 +297,6 @@ namespace UnityEngine
                 foreach (var x in tree) x.destroyed = true;
                 g.transform.m_parent?.children.Remove(g.transform);
             }
-            else if (o is Component c)
-            {
-                if (c is Transform) return;
-                Kill(c);
-                c.gameObject.components.Remove(c);
-            }
             else o.destroyed = true;
         }
 
@@ -326,7 +307,6 @@ namespace UnityEngine
             {
                 if (mb.on) { mb.on = false; Call(mb, "OnDisable"); }
                 Stop(mb, r => true);
-                if (mb.awoken) Call(mb, "OnDestroy");
             }
             c.destroyed = true;
         }

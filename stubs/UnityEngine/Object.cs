@@ -1,10 +1,8 @@
 // Stands in for the Unity engine: Object (null when destroyed), Instantiate's deep copy, Destroy, finds and the inspector attributes.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -48,19 +46,12 @@ namespace UnityEngine
         static Object Copy(Object original, Vector3? position, Quaternion rotation)
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
-            var src = original as GameObject ?? (original as Component)?.gameObject;
-            if (src is null)
-            {
-                var o = (Object)original.MemberwiseClone();
-                o.destroyed = false;
-                o.name = original.name + "(Clone)";
-                return o;
-            }
+            var src = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var pairs = new List<(Component, Component)>();
             var root = Clone(src, null, map, pairs);
             root.name = src.name + "(Clone)";
-            foreach (var (a, b) in pairs) CopyFields(a, b, a.GetType(), map, 0);
+            foreach (var (a, b) in pairs) CopyFields(a, b, a.GetType(), map);
             if (position != null)
             {
                 root.transform.localPosition = position.Value;
@@ -88,46 +79,31 @@ namespace UnityEngine
 
         static readonly object Skip = new object();
 
-        static void CopyFields(object from, object to, Type type, Dictionary<object, object> map, int depth)
+        static void CopyFields(object from, object to, Type type, Dictionary<object, object> map)
         {
             for (var ty = type; ty != null && ty != typeof(Component) && ty != typeof(object); ty = ty.BaseType)
                 foreach (var f in ty.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
-                    var v = CopyValue(f.GetValue(from), map, depth, false);
+                    var v = CopyValue(f.GetValue(from), map, false);
                     if (v != Skip) f.SetValue(to, v);
                 }
         }
 
-        // Unity's serialisation: objects by reference (remapped), arrays, lists and [Serializable] classes by value.
-        static object CopyValue(object v, Dictionary<object, object> map, int depth, bool element)
+        // Objects by reference (remapped), arrays by value; a field of another class keeps the copy's own value.
+        static object CopyValue(object v, Dictionary<object, object> map, bool element)
         {
             switch (v)
             {
                 case null: return null;
                 case Object o: return map.TryGetValue(o, out var m) ? m : o;
                 case string: return v;
-                case Delegate d:
-                    return d.Target is Object t && map.TryGetValue(t, out var mt) ? Delegate.CreateDelegate(d.GetType(), mt, d.Method) : d;
                 case Array a:
                     var na = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
-                    for (int i = 0; i < a.Length; i++) na.SetValue(CopyValue(a.GetValue(i), map, depth, true), i);
+                    for (int i = 0; i < a.Length; i++) na.SetValue(CopyValue(a.GetValue(i), map, true), i);
                     return na;
-                case IList l when v.GetType().IsGenericType:
-                    var nl = (IList)Activator.CreateInstance(v.GetType());
-                    foreach (var e in l) nl.Add(CopyValue(e, map, depth, true));
-                    return nl;
             }
-            var ty = v.GetType();
-            if (ty.IsValueType) return v;
-            if (ty.IsDefined(typeof(SerializableAttribute), false) && depth < 8 && ty.Assembly != typeof(object).Assembly)
-            {
-                object n;
-                try { n = Activator.CreateInstance(ty, true); } catch (MissingMethodException) { n = RuntimeHelpers.GetUninitializedObject(ty); }
-                CopyFields(v, n, ty, map, depth + 1);
-                return n;
-            }
-            return element ? v : Skip;
+            return v.GetType().IsValueType || element ? v : Skip;
         }
     }
 
@@ -151,9 +127,5 @@ namespace UnityEngine
         public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
     }
 
-    public class UnityException : Exception
-    {
-        public UnityException() { }
-        public UnityException(string message) : base(message) { }
-    }
+    public class UnityException : Exception { }
 }

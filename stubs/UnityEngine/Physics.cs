@@ -5,29 +5,21 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode { Acceleration = 5 }
 
     // No gravity; the velocity is zeroed when the object is deactivated.
     public class Rigidbody : Component
     {
-        public float mass = 1;
-        public bool isKinematic;
         public Vector3 velocity { get; set; }
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            if (isKinematic) return;
-            velocity += mode == ForceMode.Force ? force / mass * Time.fixedDeltaTime
-                : mode == ForceMode.Acceleration ? force * Time.fixedDeltaTime
-                : mode == ForceMode.Impulse ? force / mass : force;
-        }
+        // Acceleration: one fixed step's worth, whatever the mass.
+        public void AddForce(Vector3 force, ForceMode mode) => velocity += force * Time.fixedDeltaTime;
     }
 
     public class Collider : Component
     {
         [SerializeField] bool m_Enabled = true;
         public bool enabled { get => m_Enabled; set { m_Enabled = value; if (!value) Physics.Drop(this); } }
-        public bool isTrigger;
         internal bool Live => enabled && !destroyed && gameObject.activeInHierarchy && !gameObject.isAsset;
 
         // World box: centre and extent times scale, rotation ignored.
@@ -65,15 +57,11 @@ namespace UnityEngine
     {
         public Vector3 origin, direction;
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
-        public float distance;
-        public Transform transform => collider ? collider.transform : null;
     }
 
     public static class Physics
@@ -103,7 +91,7 @@ namespace UnityEngine
                 }
                 if (miss || inside) continue;
                 best = t0;
-                hitInfo = new RaycastHit { collider = c, distance = t0, point = ray.GetPoint(t0) };
+                hitInfo = new RaycastHit { collider = c };
             }
             return hitInfo.collider is not null;
         }
@@ -112,16 +100,14 @@ namespace UnityEngine
         internal static void Step()
         {
             foreach (var rb in Host.comps.OfType<Rigidbody>().ToArray())
-                if (!rb.destroyed && !rb.isKinematic && rb.gameObject.activeInHierarchy) rb.transform.position += rb.velocity * Time.fixedDeltaTime;
+                if (!rb.destroyed && rb.gameObject.activeInHierarchy) rb.transform.position += rb.velocity * Time.fixedDeltaTime;
             var cs = Colliders().ToArray();
             var boxes = cs.Select(c => c.Box()).ToArray();
             var now = new HashSet<long>();
             var events = new List<(Collider, Collider, string)>();
-            var order = Enumerable.Range(0, cs.Length).OrderBy(i => boxes[i].min.x).ToArray();
-            for (int a = 0; a < order.Length; a++)
-                for (int b = a + 1; b < order.Length && boxes[order[b]].min.x <= boxes[order[a]].max.x; b++)
+            for (int i = 0; i < cs.Length; i++)
+                for (int j = i + 1; j < cs.Length; j++)
                 {
-                    int i = Math.Min(order[a], order[b]), j = Math.Max(order[a], order[b]);
                     if (cs[i].gameObject == cs[j].gameObject || !Overlap(boxes[i], boxes[j])) continue;
                     long key = ((long)cs[i].id << 32) | (uint)cs[j].id;
                     now.Add(key);

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
@@ -76,25 +75,19 @@ namespace UnityEngine
                 prefs = new Dictionary<string, object>();
                 if (File.Exists(FilePath))
                     foreach (var p in File.ReadAllLines(FilePath).Select(l => l.Split('\t')).Where(p => p.Length == 3))
-                        prefs[Uri.UnescapeDataString(p[1])] = p[0] == "i" ? int.Parse(p[2], CultureInfo.InvariantCulture)
-                            : p[0] == "f" ? float.Parse(p[2], CultureInfo.InvariantCulture) : (object)Uri.UnescapeDataString(p[2]);
+                        prefs[Uri.UnescapeDataString(p[1])] = p[0] == "i" ? int.Parse(p[2], CultureInfo.InvariantCulture) : (object)float.Parse(p[2], CultureInfo.InvariantCulture);
                 return prefs;
             }
         }
         internal static void Unload() => prefs = null;
 
         public static void Save() => File.WriteAllLines(FilePath, Prefs.Select(kv =>
-            (kv.Value is int ? "i" : kv.Value is float ? "f" : "s") + "\t" + Uri.EscapeDataString(kv.Key) + "\t" +
-            (kv.Value is string s ? Uri.EscapeDataString(s) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture))));
+            (kv.Value is int ? "i" : "f") + "\t" + Uri.EscapeDataString(kv.Key) + "\t" + Convert.ToString(kv.Value, CultureInfo.InvariantCulture)));
 
         public static void SetInt(string key, int value) => Prefs[key] = value;
         public static void SetFloat(string key, float value) => Prefs[key] = value;
-        public static void SetString(string key, string value) => Prefs[key] = value;
         public static int GetInt(string key, int defaultValue = 0) => Prefs.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0) => Prefs.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => Prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-        public static bool HasKey(string key) => Prefs.ContainsKey(key);
-        public static void DeleteKey(string key) => Prefs.Remove(key);
         public static void DeleteAll() => Prefs.Clear();
     }
 
@@ -121,45 +114,27 @@ namespace UnityEngine
     public static class JsonUtility
     {
         static readonly JsonSerializerOptions Options = new JsonSerializerOptions { IncludeFields = true };
-        static readonly JsonSerializerOptions Pretty = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
         public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, Options);
-        public static string ToJson(object obj, bool prettyPrint = false) => JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? Pretty : Options);
     }
 
+    // Sent URL-encoded; a file is dropped: the one form with a file goes to FB.API, which sends nothing.
     public class WWWForm
     {
         internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
-        readonly List<(string name, byte[] data, string file, string mime)> files = new List<(string, byte[], string, string)>();
         public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value));
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null) =>
-            files.Add((fieldName, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
-
-        internal HttpContent Content()
-        {
-            if (files.Count == 0) return new FormUrlEncodedContent(fields);
-            var m = new MultipartFormDataContent();
-            foreach (var f in fields) m.Add(new StringContent(f.Value), f.Key);
-            foreach (var f in files)
-            {
-                var b = new ByteArrayContent(f.data);
-                b.Headers.ContentType = MediaTypeHeaderValue.Parse(f.mime);
-                m.Add(b, f.name, f.file);
-            }
-            return m;
-        }
+        public void AddBinaryData(string fieldName, byte[] contents, string fileName) { }
     }
 
     // Done before the constructor returns: GET, or POST with a form, through the proxy that HTTP_PROXY names.
     public class WWW : IDisposable
     {
-        static readonly Dictionary<string, HttpClient> clients = new Dictionary<string, HttpClient>();
         public readonly string url;
         public string text { get; private set; } = "";
         public byte[] bytes { get; private set; } = new byte[0];
         public string error { get; private set; }
         public string data => text;
         public bool isDone => true;
-        public Texture2D texture { get { var t = new Texture2D(8, 8); t.LoadImage(bytes); return t; } }
+        public Texture2D texture => new Texture2D();
 
         public WWW(string url) : this(url, null) { }
         public WWW(string url, WWWForm form)
@@ -167,10 +142,8 @@ namespace UnityEngine
             this.url = url;
             try
             {
-                var proxy = Environment.GetEnvironmentVariable("HTTP_PROXY") ?? "";
-                if (!clients.TryGetValue(proxy, out var client))
-                    clients[proxy] = client = new HttpClient(new HttpClientHandler { UseProxy = proxy != "", Proxy = proxy != "" ? new WebProxy(proxy) : null }) { Timeout = TimeSpan.FromSeconds(5) };
-                using var request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, url) { Content = form?.Content() };
+                using var client = new HttpClient(new HttpClientHandler { Proxy = new WebProxy(Environment.GetEnvironmentVariable("HTTP_PROXY")) }) { Timeout = TimeSpan.FromSeconds(5) };
+                using var request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, url) { Content = form == null ? null : new FormUrlEncodedContent(form.fields) };
                 request.Headers.ConnectionClose = true;
                 using var response = client.Send(request);
                 var ms = new MemoryStream();

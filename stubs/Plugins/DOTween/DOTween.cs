@@ -65,18 +65,14 @@ namespace DG.Tweening {
             return runner;
         }
 
-        // Kills the tweens with that id or target; complete: jump to the end and call OnComplete first.
-        public static int Kill(object targetOrId, bool complete = false) {
+        // Kills the tweens with that id or target where they stand (every caller passes complete: false).
+        public static int Kill(object targetOrId, bool complete) {
             if(runner == null) return 0;
             int count = 0;
             foreach(Tween t in runner.tweens.ToArray()) {
                 if(t.killed || !(Equals(t.id, targetOrId) || ReferenceEquals(t.target, targetOrId))) continue;
                 runner.Remove(t);
                 count++;
-                if(complete && t.target != null) {
-                    t.Apply(1f);
-                    if(t.onComplete != null) t.onComplete();
-                }
             }
             return count;
         }

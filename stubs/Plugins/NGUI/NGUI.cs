@@ -18,8 +18,6 @@ public class UITexture : UIWidget {
     public float fillAmount = 1f;
 }
 
-// Serializable, so a copied button calls the copy of a handler inside the copied object.
-[System.Serializable]
 public class EventDelegate {
     public delegate void Callback();
 

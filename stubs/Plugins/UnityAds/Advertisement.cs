@@ -9,16 +9,13 @@ namespace UnityEngine.Advertisements {
     }
 
     public static class Advertisement {
-        // What Show reports; a test may set another result.
-        public static ShowResult TestResult = ShowResult.Finished;
-
         public static bool IsReady(string placementId) {
             return true;
         }
 
         public static void Show(string placementId, ShowOptions options) {
-            Debug.Log("Unity Ads: showing " + placementId + ": " + TestResult);
-            if(options != null && options.resultCallback != null) options.resultCallback(TestResult);
+            Debug.Log("Unity Ads: showing " + placementId + ": " + ShowResult.Finished);
+            if(options != null && options.resultCallback != null) options.resultCallback(ShowResult.Finished);
         }
     }
 }
