@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class API_WebGame : MonoBehaviour
 {
-    const string API_URL = "http://games.example/api/";
+    const string API_URL = "https://games.example/api/";
     static API_WebGame _instance;
 
     // Created on first use and kept across scenes.

@@ -23,7 +23,7 @@ public class AnimationController : MonoBehaviour {
 
 	public void Shot(){
 		// Rebuilds the list when it is empty, for example if Shot runs before Start.
-		if (ListShot.Count < 1) {
+		if (ListShot == null || ListShot.Count < 1) {
 			Init();
 		}
 		for (int i=0; i<ListShot.Count; i++) {
@@ -34,6 +34,9 @@ public class AnimationController : MonoBehaviour {
 	}
 
 	public void Stop(){
+		if (ListShot == null) {
+			return;
+		}
 		for (int i=0; i<ListShot.Count; i++) {
 			if (ListShot[i] != null) {
 				ListShot[i].Stop();

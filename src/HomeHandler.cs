@@ -366,6 +366,7 @@ public class HomeHandler : MonoBehaviour
         GameState.currSceen = "1.Home";
         SwitchUI_Home(UI.HOME);
         StartCoroutine(ChangeEnvi(4));
+        StartCoroutine(TitleTwinkling(timeTwinklingTitle));
     }
 
     private void OnUpdateCoin()

@@ -53,10 +53,10 @@ public class SDKItem {
 			WebsiteUrl = json["WebsiteUrl"].str.Replace(@"\/", "/");
 
 			float fl = 0;
-			float.TryParse(json["CloseTime"].str, out fl);
+			float.TryParse(json["CloseTime"].str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fl);
 			CloseTime = fl;
 		}
-		catch(UnityException e){
+		catch(System.Exception e){
 			Debug.Log(e);
 		}
 	}

@@ -22,7 +22,7 @@ public class SDKManager : MonoBehaviour {
 
 	public static string game_id = "galvovan.info.tankfortress";
 
-	public const string BASE_URL_ADS = "http://games.adnetwork.example/";
+	public const string BASE_URL_ADS = "https://games.adnetwork.example/";
 
 	private SDKItem SdkItem;
 	private string Path;
@@ -291,6 +291,7 @@ public class SDKManager : MonoBehaviour {
 		if (www.error != null) {
 
 			Debug.LogError(www.error);
+			IsDownloadFail = true;
 
 		} 
 		else {
@@ -369,6 +370,7 @@ public class SDKManager : MonoBehaviour {
 
 		if (www.error != null) {
 			Debug.Log(www.error.ToString()+":"+url);
+			IsDownloadFail = true;
 		} 
 		else {
 
@@ -437,7 +439,7 @@ public class SDKManager : MonoBehaviour {
 
 			videoPlayer = PlayMovie.gameObject.AddComponent<PlayVideo>();
 			videoPlayer.videoMat = MovieMaterial;
-			videoPlayer.Path = "Data/Raw/big_buck_bunny.mp4";
+			videoPlayer.Path = Path+"video.ogv";
 			videoPlayer.isLoop = true;
 			videoPlayer.Play();
 		}
@@ -498,7 +500,7 @@ public class SDKManager : MonoBehaviour {
 
 			videoPlayer = PlayMovie.gameObject.AddComponent<PlayVideo>();
 			videoPlayer.videoMat = MovieMaterial;
-			videoPlayer.Path = "Data/Raw/big_buck_bunny.mp4";
+			videoPlayer.Path = Path+"video.ogv";
 			videoPlayer.isLoop = true;
 			videoPlayer.Play();
 		}

@@ -42,7 +42,7 @@ public class UpdateMgr : MonoBehaviour
     {
         WWWForm form = new WWWForm();
         form.AddField("game_id", SDKManager.game_id);
-        string loginHost = "http://games.example/api/get_game_resource";
+        string loginHost = "https://games.example/api/get_game_resource";
         WWW www = new WWW(loginHost, form);
         StartCoroutine(MQNetwork.WaitForRequestLogin(www, 2, delegate (NetworkData obj)
         {
@@ -92,6 +92,15 @@ public class UpdateMgr : MonoBehaviour
                 {
                     API_WebGame.Instance.PUT_LOG(obj.data, LOG_TYPE.ERROR, string.Empty);
                     Debug.Log("Get Resource Link Error: " + status);
+                    if (ClientConfig.IsDownloaded == 1)
+                    {
+                        AllDone();
+                    }
+                    else
+                    {
+                        ShowStatus("Something goes wrong! Please click retry button.");
+                        ShowRetry();
+                    }
                 }
             }
         }));
@@ -332,6 +341,7 @@ public class UpdateMgr : MonoBehaviour
                 AllDone();
             }
         }
+        _www.Dispose();
     }
 
     void UpdateTask()

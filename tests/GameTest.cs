@@ -46,6 +46,7 @@ public abstract class GameTest : IDisposable
         l.Stop();
         server = GameServer.Server.Start(port, ServerData);
         Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + port);
+        Environment.SetEnvironmentVariable("SSL_CERT_FILE", Path.Combine(ServerData, "server.crt"));
     }
 
     protected void StopServer()

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -274,6 +275,30 @@ public class HomeTests : GameTest
         SDKManager.Instance.RequestShow();
         Do("wait 1");
         Assert.NotNull(GameObject.Find("UI_Portrail(Clone)"));
+    }
+
+    // SDKManager: a failed asset download or ad request marks the ad failed, so RequestShow asks again and a later one shows it.
+    [Fact]
+    public void FailedAdIsAskedAgain()
+    {
+        string creative = Path.Combine(ServerData, "ads/creative.json"), text = File.ReadAllText(creative);
+        File.WriteAllText(creative, text.Replace("img\\/icon.png", "img\\/none.png"));
+        Launch();
+        File.WriteAllText(creative, text);
+        void ShowsAfterRetry()
+        {
+            SDKManager.Instance.RequestShow();
+            Do("wait 1");
+            Assert.Null(GameObject.Find("UI_Landscape(Clone)"));
+            SDKManager.Instance.RequestShow();
+            Do("wait 1");
+            Assert.NotNull(GameObject.Find("UI_Landscape(Clone)"));
+        }
+        ShowsAfterRetry();
+        StopServer();
+        Relaunch();
+        StartServer();
+        ShowsAfterRetry();
     }
 
     // Job 18: the banner shows in shop, spin, settings, pause and game over only; an interstitial every third game over; remove-ads stops both (the video: PlayTests, job 28).

@@ -30,7 +30,7 @@ public class LoadingTests : GameTest
         Do("wait 3");
     }
 
-    [Fact] // Job 1: the first launch downloads the resources and opens Home, the next downloads nothing; the server down before and after.
+    [Fact] // Job 1: the first launch downloads the resources over https and opens Home, the next downloads nothing; the server down or failing before and after.
     public void ResourceUpdate()
     {
         StopServer();
@@ -39,6 +39,13 @@ public class LoadingTests : GameTest
         Assert.True(Live<LoadingHandler>().btn_Retry.activeSelf);
         Assert.Null(Live<HomeHandler>());
         StartServer();
+        // no resource published: the server's error code in place of 1000 shows the same status and Retry
+        string version = Path.Combine(ServerData, "version.txt");
+        File.Move(version, version + ".off");
+        Launch();
+        Assert.Equal("Something goes wrong! Please click retry button.", Live<UpdateMgr>().lbStatus.text);
+        Assert.True(Live<LoadingHandler>().btn_Retry.activeSelf);
+        File.Move(version + ".off", version);
         Launch();
         Assert.NotNull(Live<HomeHandler>());
         string[] files = { Local("data.json"), Local("EncryptionData/Home.txt"), Local("EncryptionData/Play.txt") };
@@ -49,6 +56,10 @@ public class LoadingTests : GameTest
         Assert.NotNull(Live<HomeHandler>());
         Assert.All(files, f => Assert.Equal(Old, File.GetLastWriteTime(f)));
         StopServer();
+        Relaunch();
+        Assert.NotNull(Live<HomeHandler>());
+        StartServer();
+        File.Delete(version);
         Relaunch();
         Assert.NotNull(Live<HomeHandler>());
     }
@@ -144,6 +155,13 @@ public class LoadingTests : GameTest
         Assert.True(gun.isPlaying && !idle.isPlaying);
         tank.Ani_Controller.Stop();
         Assert.False(gun.isPlaying);
+        // Stop and Shot before Start: the list is built on demand
+        var early = new GameObject("Early").AddComponent<AnimationController>();
+        early.Stop();
+        idle.transform.SetParent(early.transform, false);
+        idle.clip = new AnimationClip("Ban");
+        early.Shot();
+        Assert.True(idle.isPlaying);
 
         var fx = SimplePool.Spawn(Scenes.Effects[(int)EFFECT_TYPE.TANK_SHOT], Vector3.zero, Quaternion.identity);
         Do("wait 0.9");
@@ -202,15 +220,16 @@ public class LoadingTests : GameTest
         Assert.Equal(coin == 0 ? 10 : language, (int)GameState.Language);
     }
 
-    [Fact] // SDKItem: a video creative from the ad server is fetched and played, and an eight-digit colour keeps its alpha.
+    [Fact] // SDKItem: a video creative from the ad server is fetched and the downloaded file played, and an eight-digit colour keeps its alpha.
     public void VideoCreativeIsRead()
     {
         string creative = Path.Combine(ServerData, "ads/creative.json");
         File.WriteAllText(creative, File.ReadAllText(creative).Replace("#1E90FF", "#1E90FF80")
-            .Replace("\"PlayVideo\":0,\"VideoUrl\":\"\"", "\"PlayVideo\":1,\"VideoUrl\":\"http:\\/\\/games.adnetwork.example\\/img\\/image.png\""));
+            .Replace("\"PlayVideo\":0,\"VideoUrl\":\"\"", "\"PlayVideo\":1,\"VideoUrl\":\"https:\\/\\/games.adnetwork.example\\/img\\/image.png\""));
         Launch();
         SDKManager.Instance.RequestShow();
         Assert.True(File.Exists(Local("DataCache/video.ogv")) && Live<PlayVideo>());
+        Assert.Equal(Path.GetFullPath(Local("DataCache/video.ogv")), Path.GetFullPath(Live<UnityEngine.Video.VideoPlayer>().url));
         Assert.Null(GameObject.Find("ImageShow"));
         Assert.Equal(128 / 255f, GameObject.Find("Background").GetComponent<UITexture>().color.a, 3);
     }

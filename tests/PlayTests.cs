@@ -156,9 +156,12 @@ public class PlayTests : GameTest
         Do("wait 8");
         Assert.Equal((false, "0"), (GameState.isPauseGame, P.lbl_currentEnemy.text));
         Assert.NotEmpty(Enemies());
+        P.NewRecord_Tween.value = 0.5f;
         Player.ChangeHP(100);
         Do("wait 1");
         Assert.Equal((true, "-100"), (GameState.isPauseGame, P.lbl_RevivalCoin.text));
+        // no new record this time: the record fade stays still
+        Assert.Equal((0.5f, "10"), (P.NewRecord_Tween.value, P.lbl_Highest_Score_Number.text));
         Do("click PlayHandler.btn_Replay_Click", "wait 1");
         Assert.Equal(("0", 1, false, 10f), (P.lbl_Score.text, GameState.currWave, GameState.isPauseGame, Player.currHP));
         Player.ChangeHP(100);

@@ -1,11 +1,13 @@
-// Stand-in for the game's web servers (games.example, games.adnetwork.example): a loopback HTTP server reached as a proxy.
+// Stand-in for the game's web servers (games.example, games.adnetwork.example): a loopback HTTPS server reached as a proxy.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
 using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -16,8 +18,22 @@ namespace GameServer
     {
         const string ResourceFolder = "resource";
 
+        // the servers' certificate, made once; its public part goes to server.crt for the client to trust
+        static readonly X509Certificate2 Certificate = MakeCertificate();
+
+        static X509Certificate2 MakeCertificate()
+        {
+            var request = new CertificateRequest("CN=GameServer stand-in", ECDsa.Create(ECCurve.NamedCurves.nistP256), HashAlgorithmName.SHA256);
+            var names = new SubjectAlternativeNameBuilder();
+            names.AddDnsName("games.example");
+            names.AddDnsName("games.adnetwork.example");
+            request.CertificateExtensions.Add(names.Build());
+            return request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
+        }
+
         public static IDisposable Start(int port, string dataDir)
         {
+            File.WriteAllText(Path.Combine(dataDir, "server.crt"), Certificate.ExportCertificatePem());
             TcpListener listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             Task.Run(async () =>
@@ -40,25 +56,25 @@ namespace GameServer
                 try
                 {
                     Stream stream = new BufferedStream(client.GetStream());
-                    StringBuilder head = new StringBuilder();
-                    int b;
-                    while (!head.ToString().EndsWith("\r\n\r\n") && (b = stream.ReadByte()) >= 0)
-                    {
-                        head.Append((char)b);
-                    }
-                    string[] lines = head.ToString().Split("\r\n");
-                    string[] first = lines[0].Split(' ');
+                    (string[] first, byte[] body) = Read(stream);
                     // example/run's readiness probe connects and sends nothing
                     if (first.Length < 3) return;
-                    Dictionary<string, string> headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-                    foreach (string line in lines.Skip(1).Where(l => l.Contains(':')))
-                    {
-                        headers[line.Substring(0, line.IndexOf(':'))] = line.Substring(line.IndexOf(':') + 1).Trim();
-                    }
-                    byte[] body = new byte[headers.TryGetValue("Content-Length", out string len) ? int.Parse(len) : 0];
-                    stream.ReadExactly(body);
                     // a proxy request: the target is the whole URL
-                    Uri uri = new Uri(first[1]);
+                    string target = first[1];
+                    if (first[0] == "CONNECT")
+                    {
+                        // https: a tunnel to host:443, then TLS and the request inside it, its target a path
+                        stream.Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection Established\r\n\r\n"));
+                        stream.Flush();
+                        SslStream tls = new SslStream(client.GetStream());
+                        tls.AuthenticateAsServer(Certificate);
+                        stream = new BufferedStream(tls);
+                        (first, body) = Read(stream);
+                        // a client that refuses the certificate closes the tunnel
+                        if (first.Length < 3) return;
+                        target = "https://" + target + first[1];
+                    }
+                    Uri uri = new Uri(target);
 
                     (int status, string type, byte[] reply) = Handle(first[0], uri, Encoding.UTF8.GetString(body), dataDir);
                     Console.WriteLine(first[0] + " " + uri + " -> " + status);
@@ -72,16 +88,39 @@ namespace GameServer
             }
         }
 
+        // a request's first line, split, and its body
+        static (string[], byte[]) Read(Stream stream)
+        {
+            StringBuilder head = new StringBuilder();
+            int b;
+            while (!head.ToString().EndsWith("\r\n\r\n") && (b = stream.ReadByte()) >= 0)
+            {
+                head.Append((char)b);
+            }
+            string[] lines = head.ToString().Split("\r\n");
+            Dictionary<string, string> headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            foreach (string line in lines.Skip(1).Where(l => l.Contains(':')))
+            {
+                headers[line.Substring(0, line.IndexOf(':'))] = line.Substring(line.IndexOf(':') + 1).Trim();
+            }
+            byte[] body = new byte[headers.TryGetValue("Content-Length", out string len) ? int.Parse(len) : 0];
+            stream.ReadExactly(body);
+            return (lines[0].Split(' '), body);
+        }
+
         static (int, string, byte[]) Handle(string method, Uri uri, string body, string dataDir)
         {
             string path = Uri.UnescapeDataString(uri.AbsolutePath);
             string res = Path.Combine(dataDir, ResourceFolder);
-            if (uri.Host == "games.example")
+            // both servers answer over https only
+            if (uri.Scheme == "https" && uri.Host == "games.example")
             {
                 if (method == "POST" && path == "/api/get_game_resource")
                 {
+                    // no resource published: an error code in place of 1000
+                    if (!File.Exists(Path.Combine(dataDir, "version.txt"))) return Json("{\"code\":\"1001\",\"data\":null}");
                     string version = File.ReadAllText(Path.Combine(dataDir, "version.txt")).Trim();
-                    return Json("{\"code\":\"1000\",\"data\":{\"name\":\"" + version + "\",\"path\":\"http:\\/\\/games.example\\/" + ResourceFolder + "\"}}");
+                    return Json("{\"code\":\"1000\",\"data\":{\"name\":\"" + version + "\",\"path\":\"https:\\/\\/games.example\\/" + ResourceFolder + "\"}}");
                 }
                 if (method == "POST" && path == "/api/put_log")
                 {
@@ -103,7 +142,7 @@ namespace GameServer
                     }
                 }
             }
-            else if (uri.Host == "games.adnetwork.example")
+            else if (uri.Scheme == "https" && uri.Host == "games.adnetwork.example")
             {
                 if (method == "POST" && path == "/api/infoAdv")
                 {

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json;
 
@@ -125,7 +126,7 @@ namespace UnityEngine
         public void AddBinaryData(string fieldName, byte[] contents, string fileName) { }
     }
 
-    // Done before the constructor returns: GET, or POST with a form, through the proxy that HTTP_PROXY names.
+    // Done before the constructor returns: GET, or POST with a form, through the proxy that HTTP_PROXY names; https checked against SSL_CERT_FILE's roots where it is set.
     public class WWW : IDisposable
     {
         public readonly string url;
@@ -142,7 +143,15 @@ namespace UnityEngine
             this.url = url;
             try
             {
-                using var client = new HttpClient(new HttpClientHandler { Proxy = new WebProxy(Environment.GetEnvironmentVariable("HTTP_PROXY")) }) { Timeout = TimeSpan.FromSeconds(5) };
+                var handler = new SocketsHttpHandler { Proxy = new WebProxy(Environment.GetEnvironmentVariable("HTTP_PROXY")) };
+                // SSL_CERT_FILE, where set, names the roots trusted in place of the system's (the server stand-in's certificate)
+                string roots = Environment.GetEnvironmentVariable("SSL_CERT_FILE");
+                if (!string.IsNullOrEmpty(roots))
+                {
+                    handler.SslOptions.CertificateChainPolicy = new X509ChainPolicy { TrustMode = X509ChainTrustMode.CustomRootTrust };
+                    handler.SslOptions.CertificateChainPolicy.CustomTrustStore.ImportFromPemFile(roots);
+                }
+                using var client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(5) };
                 using var request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, url) { Content = form == null ? null : new FormUrlEncodedContent(form.fields) };
                 request.Headers.ConnectionClose = true;
                 using var response = client.Send(request);
