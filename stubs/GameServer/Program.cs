@@ -117,9 +117,10 @@ namespace GameServer
             {
                 if (method == "POST" && path == "/api/get_game_resource")
                 {
+                    string versionFile = Path.Combine(dataDir, "version.txt");
                     // no resource published: an error code in place of 1000
-                    if (!File.Exists(Path.Combine(dataDir, "version.txt"))) return Json("{\"code\":\"1001\",\"data\":null}");
-                    string version = File.ReadAllText(Path.Combine(dataDir, "version.txt")).Trim();
+                    if (!File.Exists(versionFile)) return Json("{\"code\":\"1001\",\"data\":null}");
+                    string version = File.ReadAllText(versionFile).Trim();
                     return Json("{\"code\":\"1000\",\"data\":{\"name\":\"" + version + "\",\"path\":\"https:\\/\\/games.example\\/" + ResourceFolder + "\"}}");
                 }
                 if (method == "POST" && path == "/api/put_log")
