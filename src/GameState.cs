@@ -7,10 +7,6 @@ using System.Collections.Generic;
 public class GameState : MonoBehaviour
 {
     public bool isTest, isReset;
-    /// <summary>
-    /// This same value also marks a saved language, so changing it affects the first-run check in
-    /// Awake.
-    /// </summary>
     public const int maxEnegy = 10;
     public const double timer24h = 86400;
     public const int revivalCoin = 25;
@@ -65,8 +61,8 @@ public class GameState : MonoBehaviour
 
         // A saved language code doubles as the returning-player flag; any stored value other than
         // these three codes, including the 0 of a missing key, is treated as a first run.
-        int _isNewPlayer = PlayerPrefs.GetInt("Language");
-        if (_isNewPlayer != maxEnegy && _isNewPlayer != 22 && _isNewPlayer != 39)
+        SystemLanguage _savedLanguage = (SystemLanguage)PlayerPrefs.GetInt("Language");
+        if (_savedLanguage != SystemLanguage.English && _savedLanguage != SystemLanguage.Japanese && _savedLanguage != SystemLanguage.Vietnamese)
         {
             Debug.Log("First times");
 
@@ -80,9 +76,8 @@ public class GameState : MonoBehaviour
             highestScore = 0;
             highestWave = 0;
 
-            // A new player gets the language whose enum value equals maxEnegy, which also makes
-            // the next launch count as returning.
-            Language = (SystemLanguage)maxEnegy;
+            // A new player gets English, which also makes the next launch count as returning.
+            Language = SystemLanguage.English;
             PlayerPrefs.SetInt("Language", (int)Language);
             PlayerPrefs.SetInt("control", 0);
             PlayerPrefs.SetFloat("volumeBGM", volumeBGM);

@@ -808,7 +808,7 @@ public class HomeHandler : MonoBehaviour
         double _timernow = DTimeToUTime(DateTime.Now);
         // Spins unlock 86400 seconds (one day) after the stored timestamp. For example, last spin
         // 1000 and now 50000 gives 86400 + 1000 - 50000 = 37400 seconds left, about 10 h 23 min.
-        timeWait = (int)(86400 + GameState.lastSpinTimestamp - _timernow);
+        timeWait = (int)(GameState.timer24h + GameState.lastSpinTimestamp - _timernow);
         // A stored timestamp of 0 means no spin has been recorded yet, so the wheel is enabled
         // whatever timeWait works out to.
         if ((GameState.lastSpinTimestamp == 0) || (timeWait <= 0))
@@ -838,7 +838,7 @@ public class HomeHandler : MonoBehaviour
         isSpin = true;
         btn_Spin.enabled = false;
         double _timenow = DTimeToUTime(DateTime.Now);
-        timeWait = 86400;
+        timeWait = (int)GameState.timer24h;
         // The spin is stamped at press time, before the wheel stops, so closing the game mid-spin
         // still uses up the day's spin.
         GameState.lastSpinTimestamp = _timenow;
@@ -1219,7 +1219,7 @@ public class HomeHandler : MonoBehaviour
         double _timernow = DTimeToUTime(DateTime.Now);
         // The countdown is recomputed from the clock on every tick rather than decremented, so a
         // slow or paused frame never makes the shown time drift from the real remaining time.
-        timeWait = (int)(86400 + GameState.lastSpinTimestamp - _timernow);
+        timeWait = (int)(GameState.timer24h + GameState.lastSpinTimestamp - _timernow);
 
         // Once timeWait goes negative no new tick is started, so the label stays on the last value
         // shown and btn_Spin is not re-enabled here; CheckTimeSpin is what turns the button back

@@ -23,7 +23,7 @@ public class PlayHandler : MonoBehaviour {
 
     public Camera Camera3d;
 
-    int revivalCoin = 25;
+    int revivalCoin = GameState.revivalCoin;
 
     [Header("UI_PLAY")]
     /// <summary>
@@ -208,7 +208,7 @@ public class PlayHandler : MonoBehaviour {
 
         // Revive cost starts at 25 and doubles on every game over before it is shown, so the first
         // revive costs 50, the next 100, then 200.
-        revivalCoin = 25;
+        revivalCoin = GameState.revivalCoin;
 
         LoadTanksBullet();
 
@@ -458,7 +458,7 @@ public class PlayHandler : MonoBehaviour {
     {
         // Energy 0 to 10 maps to fill 0 to 1. For example, 5 energy gives 0.5. The skill becomes
         // clickable only at 10.
-        float percent = GameState.currEnegy / 10f;
+        float percent = (float)GameState.currEnegy / GameState.maxEnegy;
         spr_ButtonActiveSkill.fillAmount = percent;
         Skill_Glow.enabled = percent >=1? true: false;
         Skill_Collision.enabled= percent >=1? true: false;
@@ -536,7 +536,7 @@ public class PlayHandler : MonoBehaviour {
     {
         // Needs full energy and no skill already running. isUsingSkill is set here and is cleared
         // elsewhere.
-        if (GameState.currEnegy >= 10 && !GameState.isUsingSkill)
+        if (GameState.currEnegy >= GameState.maxEnegy && !GameState.isUsingSkill)
         {
             GameState.currEnegy = 0;
             ChangeEnegy();
@@ -592,7 +592,7 @@ public class PlayHandler : MonoBehaviour {
     public void btn_Home_Click()
     {
         // Returning home resets the revive cost to 25 so the next match starts cheap again.
-        revivalCoin = 25;
+        revivalCoin = GameState.revivalCoin;
         this.PostEvent(EVENT_ID.ON_STOP_GAME);
         RemoveEventListener();
         // Unloads scene index 2, which must be this play scene.
@@ -607,7 +607,7 @@ public class PlayHandler : MonoBehaviour {
         // A target of 0 makes Update stop the bar where it is, because fillAmount already meets
         // the target.
         currpercent = 0;
-        revivalCoin = 25;
+        revivalCoin = GameState.revivalCoin;
         isUpdateKillProgress = true;
         GameState.currEnegy = 0;
         ChangeEnegy();
