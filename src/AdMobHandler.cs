@@ -134,7 +134,7 @@ public class AdMobHandler : MonoBehaviour
             bannerView.Hide();
 
         FB.LogAppEvent (
-			"PurchaseSuccess", ( float? )null);
+			"PurchaseSuccess", null);
 	}
 
     private void RequestBanner()

@@ -1114,7 +1114,7 @@ public class HomeHandler : MonoBehaviour
         UIButton.canClick = false;      //Reset button clickable
         SpinBackButton.SetActive(true);
         SpinLabel_Bar.position = SpinLabel_DownPoint.position;
-        SpinInfo_Bar.DOMove(SpinInfo_InPoint.position, time2FlyWindows / 1).
+        SpinInfo_Bar.DOMove(SpinInfo_InPoint.position, time2FlyWindows).
             OnComplete(() => { UIButton.canClick = true; });
         SpinCircle_Tween.value = Vector3.zero;
         // Set replaces any earlier handler, since fly-out switches the same tween to the
@@ -1213,8 +1213,7 @@ public class HomeHandler : MonoBehaviour
         else
             lbl_SpinTimeLeftCount.text += " : 0" + second;
 
-        // "1 / 1" is integer division, so each tick waits exactly one second.
-        yield return new WaitForSeconds(1 / 1);
+        yield return new WaitForSeconds(1);
 
         double _timernow = DTimeToUTime(DateTime.Now);
         // The countdown is recomputed from the clock on every tick rather than decremented, so a

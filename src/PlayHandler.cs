@@ -293,20 +293,20 @@ public class PlayHandler : MonoBehaviour {
     protected void OnPlayerGetBulletRay3()
     {
         lbl_BulletRay3.text = GameState.currAmmoRay3.ToString();
-        Ray3Bullet_Glow.enabled = GameState.currAmmoRay3 > 0 ? true : false;
-        Ray3Bullet_Collision.enabled = GameState.currAmmoRay3 > 0 ? true : false;
+        Ray3Bullet_Glow.enabled = GameState.currAmmoRay3 > 0;
+        Ray3Bullet_Collision.enabled = GameState.currAmmoRay3 > 0;
     }
     protected void OnPlayerGetBulletArtillery()
     {
         lbl_BulletArtillery.text = GameState.currAmmoArtillery.ToString();
-        ArtilleryBullet_Glow.enabled = GameState.currAmmoArtillery > 0 ? true : false;
-        ArtilleryBullet_Collision.enabled = GameState.currAmmoArtillery > 0 ? true : false;
+        ArtilleryBullet_Glow.enabled = GameState.currAmmoArtillery > 0;
+        ArtilleryBullet_Collision.enabled = GameState.currAmmoArtillery > 0;
     }
     protected void OnPlayerGetBulletRocket()
     {
         lbl_BulletRocket.text = GameState.currAmmoRocket.ToString();
-        RocketBullet_Glow.enabled = GameState.currAmmoRocket > 0 ? true : false;
-        RocketBullet_Collision.enabled = GameState.currAmmoRocket > 0 ? true : false;
+        RocketBullet_Glow.enabled = GameState.currAmmoRocket > 0;
+        RocketBullet_Collision.enabled = GameState.currAmmoRocket > 0;
     }
     protected void OnUIUpdateNormalBullet(int num)
     {
@@ -369,9 +369,8 @@ public class PlayHandler : MonoBehaviour {
     {
         // Control 0 keeps the layout as built; any other value turns the control and tutorial
         // widgets 180 degrees around Y, mirroring them left to right.
-        int control = GameState.control;
         Vector3 angle = Vector3.zero;
-        if (control == 0)
+        if (GameState.control == 0)
         {
             angle.y = 0;
         }
@@ -408,7 +407,7 @@ public class PlayHandler : MonoBehaviour {
         isUpdateKillProgress = true;
         // Fraction of the wave's kill goal, from 0 to 1. For example, 3 kills out of 10 gives 0.3,
         // and Update grows the bar toward it.
-        currpercent = (float)countEnemy / (float)GameState.maxEnemy;
+        currpercent = (float)countEnemy / GameState.maxEnemy;
         lbl_currentEnemy.text = countEnemy.ToString();
         // Reaching the goal ends the wave. Kills after that still add score and can push
         // currpercent above 1.
@@ -460,8 +459,8 @@ public class PlayHandler : MonoBehaviour {
         // clickable only at 10.
         float percent = (float)GameState.currEnegy / GameState.maxEnegy;
         spr_ButtonActiveSkill.fillAmount = percent;
-        Skill_Glow.enabled = percent >=1? true: false;
-        Skill_Collision.enabled= percent >=1? true: false;
+        Skill_Glow.enabled = percent >= 1;
+        Skill_Collision.enabled= percent >= 1;
     }
 
     #region BUTTONS HANDLER
@@ -741,7 +740,7 @@ public class PlayHandler : MonoBehaviour {
     void Update()
     {
         // While paused, input, tutorial dismissal and the kill bar animation are all frozen.
-        if (GameState.isPauseGame == true)
+        if (GameState.isPauseGame)
             return;
 
         if (Input.GetMouseButtonDown(0))
@@ -761,8 +760,7 @@ public class PlayHandler : MonoBehaviour {
                 if (hitInfo.collider && hitInfo.collider.tag == "ButtonMovePlayer")
                 {
                     this.PostEvent(EVENT_ID.ON_PLAYER_SHOOT);
-                    int num = int.Parse(hitInfo.collider.name);
-                    this.PostEvent(EVENT_ID.ON_PLAYER_MOVE,num);
+                    this.PostEvent(EVENT_ID.ON_PLAYER_MOVE, int.Parse(hitInfo.collider.name));
                 }
             }
         }

@@ -22,14 +22,14 @@ public class SDKItem {
 	public float CloseTime;
 
 	public SDKItem(){
-		if(((float)Screen.width / (float)Screen.height) > 1.0f) IsPortrail = false;
+		if(((float)Screen.width / Screen.height) > 1.0f) IsPortrail = false;
 		else IsPortrail = true;
 	}
 
 	public SDKItem(JSONObject json){
 
 		try{
-			if(((float)Screen.width / (float)Screen.height) > 1.0f) IsPortrail = false;
+			if(((float)Screen.width / Screen.height) > 1.0f) IsPortrail = false;
 			else IsPortrail = true;
 
 			if(json["PlayVideo"].ToString() == "0"){
@@ -52,9 +52,7 @@ public class SDKItem {
 			StoreUrl = json["StoreUrl_Android"].str.Replace(@"\/", "/");
 			WebsiteUrl = json["WebsiteUrl"].str.Replace(@"\/", "/");
 
-			float fl = 0;
-			float.TryParse(json["CloseTime"].str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fl);
-			CloseTime = fl;
+			float.TryParse(json["CloseTime"].str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out CloseTime);
 		}
 		catch(System.Exception e){
 			Debug.Log(e);
@@ -62,19 +60,16 @@ public class SDKItem {
 	}
 
 	private Color ColorConvert(int X, int Y, int Z){
-		Color result = new Color(X/255f, Y/255f, Z/255f);
-		return result;
+		return new Color(X/255f, Y/255f, Z/255f);
 	}
 	
 	private Color ColorPressConvert(int X, int Y, int Z){
 		int step = 20;
 		if(Y+step < 255 && Z+step < 255){
-			Color result = new Color(X/255f, (Y+step)/255f, (Z+step)/255f);
-			return result;
+			return new Color(X/255f, (Y+step)/255f, (Z+step)/255f);
 		}
 		else{
-			Color result = new Color(X/255f, Y/255f, Z/255f);
-			return result;
+			return new Color(X/255f, Y/255f, Z/255f);
 		}
 	}
 	

@@ -166,8 +166,8 @@ public class SDKManager : MonoBehaviour {
 
 	private void ShowInstallBonus(){
 
-		InstallBonusUI = Instantiate(Resources.Load("SDKPrefabs/InstallBonusUI") as GameObject) as GameObject;
-		InstallBonusScroll = Instantiate(Resources.Load("SDKPrefabs/InstallBonusScroll") as GameObject) as GameObject;
+		InstallBonusUI = Instantiate(Resources.Load("SDKPrefabs/InstallBonusUI") as GameObject);
+		InstallBonusScroll = Instantiate(Resources.Load("SDKPrefabs/InstallBonusScroll") as GameObject);
 
 		//Config_UI
 		Transform itemContainer = InstallBonusScroll.transform.FindChild("Anchor").FindChild("ItemList");
@@ -181,7 +181,7 @@ public class SDKManager : MonoBehaviour {
 		float itemY = 0;
 		//Config_Item
 		for(int i=0; i < listApp.Count; i++){
-			GameObject item = Instantiate(Resources.Load("SDKPrefabs/InstallBonus_Item") as GameObject) as GameObject;
+			GameObject item = Instantiate(Resources.Load("SDKPrefabs/InstallBonus_Item") as GameObject);
 
 			item.transform.parent = itemContainer;
 			item.transform.localScale = new Vector3(1,1,1);
@@ -198,8 +198,7 @@ public class SDKManager : MonoBehaviour {
 			itemLabel[0].text = listApp[i].AppName;
 			itemLabel[1].text = "+ "+(BonusRate*listApp[i].Point).ToString()+" Points";
 
-			bool isInstall = false;
-			isInstall = CheckAppAndroid(listApp[i].Bundle);
+			bool isInstall = CheckAppAndroid(listApp[i].Bundle);
 
 			if(isInstall){
 				item.transform.FindChild("5.Deactive").gameObject.SetActive(true);
@@ -243,8 +242,6 @@ public class SDKManager : MonoBehaviour {
 	//**********************************************
 
 	private bool CheckAppAndroid(string bundle){
-		bool result = false;
-
 		if (unityPlayer == null && currentActivity == null) {
 			unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 			currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
@@ -254,15 +251,11 @@ public class SDKManager : MonoBehaviour {
 			supportAds = new AndroidJavaClass("galvovan.info.gamesdk.SupportAds");
 		}
 
-		result = supportAds.CallStatic<bool>("CheckBundle", bundle, currentActivity);
-
-		return result;
+		return supportAds.CallStatic<bool>("CheckBundle", bundle, currentActivity);
 	}
 
 	private bool CheckAppIOS(string url){
-		bool result = false;
-
-		return result;
+		return false;
 	}
 
 	public void OnCheckBundleDone(string str){
@@ -369,7 +362,7 @@ public class SDKManager : MonoBehaviour {
 		yield return www;
 
 		if (www.error != null) {
-			Debug.Log(www.error.ToString()+":"+url);
+			Debug.Log(www.error+":"+url);
 			IsDownloadFail = true;
 		} 
 		else {
@@ -418,7 +411,7 @@ public class SDKManager : MonoBehaviour {
 
 		Debug.Log("LoadPortrail");
 
-		GameObject canvas = Instantiate(UI_Portrail, transform.position, transform.rotation) as GameObject;
+		GameObject canvas = Instantiate(UI_Portrail, transform.position, transform.rotation);
 		DontDestroyOnLoad(canvas);
 		Anchor = canvas.transform.FindChild("Anchor").gameObject;
 		PlayMovie = Anchor.transform.FindChild("Video").FindChild("PlayMovie").gameObject.GetComponent<UITexture>();
@@ -478,7 +471,7 @@ public class SDKManager : MonoBehaviour {
 		
 		Debug.Log("LoadPortrail");
 		
-		GameObject canvas = Instantiate(UI_Landscape, transform.position, transform.rotation) as GameObject;
+		GameObject canvas = Instantiate(UI_Landscape, transform.position, transform.rotation);
 		DontDestroyOnLoad(canvas);
 		Anchor = canvas.transform.FindChild("Anchor").gameObject;
 		PlayMovie = Anchor.transform.FindChild("Video").FindChild("PlayMovie").gameObject.GetComponent<UITexture>();
@@ -566,24 +559,20 @@ public class SDKManager : MonoBehaviour {
 	}
 
 	private float CalculateVideoHeight (){
-		float sizeRatio = 576f;
-		return sizeRatio;
+		return 576f;
 	}
 
 	private Color ColorConvert(int X, int Y, int Z){
-		Color result = new Color(X/255f, Y/255f, Z/255f);
-		return result;
+		return new Color(X/255f, Y/255f, Z/255f);
 	}
 
 	private Color ColorPressConvert(int X, int Y, int Z){
 		int step = 20;
 		if(Y+step < 255 && Z+step < 255){
-			Color result = new Color(X/255f, (Y+step)/255f, (Z+step)/255f);
-			return result;
+			return new Color(X/255f, (Y+step)/255f, (Z+step)/255f);
 		}
 		else{
-			Color result = new Color(X/255f, Y/255f, Z/255f);
-			return result;
+			return new Color(X/255f, Y/255f, Z/255f);
 		}
 	}
 
@@ -624,9 +613,7 @@ public class SDKManager : MonoBehaviour {
 			if(checkApp != null){
 
 
-				bool isInstall = false;
-
-				isInstall = CheckAppAndroid(checkApp.Bundle);
+				bool isInstall = CheckAppAndroid(checkApp.Bundle);
 				
 				if(isInstall){
 					Debug.Log("App Installed => Add Bonus!");

@@ -26,7 +26,7 @@ public static class SimplePool
                 return go;
             }
         }
-        GameObject obj = Object.Instantiate(prefab, pos, rot) as GameObject;
+        GameObject obj = Object.Instantiate(prefab, pos, rot);
         obj.name = prefab.name + " " + nextId[prefab]++;
         pool.Add(obj);
         return obj;

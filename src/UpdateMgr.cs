@@ -348,7 +348,6 @@ public class UpdateMgr : MonoBehaviour
     {
         if (listTask[currTaskId].Type == UpdateType.DIRECTORY)
         {
-            int proc = (int)((float)currTaskId * 100 / listTask.Count);
             Directory.CreateDirectory(Path + listTask[currTaskId].Path);
             if (currTaskId < listTask.Count - 1)
             {
