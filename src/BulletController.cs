@@ -132,18 +132,18 @@ public class BulletController : MonoBehaviour {
 		case BULLET_TYPE.ARTILLERY:
 			if(Explosion){
 				Vector3 pos = new Vector3(transform.position.x,0,transform.position.z);
-				GameObject go_score_particle = SimplePool.Spawn (Explosion, pos, Quaternion.identity);
-				go_score_particle.tag = gameObject.tag;
-				go_score_particle.GetComponent<ExplosionController>().damage = damage;
-				ParticleController.Instance.ShowEffect(EFFECT_TYPE.BULLET_ARTILLERY, go_score_particle.transform);
+				GameObject go_explosion = SimplePool.Spawn (Explosion, pos, Quaternion.identity);
+				go_explosion.tag = gameObject.tag;
+				go_explosion.GetComponent<ExplosionController>().damage = damage;
+				ParticleController.Instance.ShowEffect(EFFECT_TYPE.BULLET_ARTILLERY, go_explosion.transform);
 			}
 			break;
 		case BULLET_TYPE.ROCKET:
 			if(Explosion){
 				Vector3 pos = new Vector3(transform.position.x,0,transform.position.z);
-				GameObject go_score_particle = SimplePool.Spawn (Explosion, pos, Quaternion.identity);
-				go_score_particle.tag = gameObject.tag;
-				go_score_particle.GetComponent<ExplosionController>().damage = damage;
+				GameObject go_explosion = SimplePool.Spawn (Explosion, pos, Quaternion.identity);
+				go_explosion.tag = gameObject.tag;
+				go_explosion.GetComponent<ExplosionController>().damage = damage;
 				ParticleController.Instance.ShowEffect(EFFECT_TYPE.BULLET_ROCKET, gameObject.transform);
 			}
 			break;

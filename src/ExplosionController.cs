@@ -29,15 +29,15 @@ public class ExplosionController : MonoBehaviour {
 		switch (gameObject.tag) {
 		case "PlayerBullet":
 			if (other.tag == "Enemy") {
-				string ver = other.name;
+				string hitName = other.name;
 				bool isExist = false;
 				foreach (string item in ListObjectHit) {
-					if(ver == item){
+					if(hitName == item){
 						isExist = true;
 					}
 				}
 				if(isExist){return;}
-				ListObjectHit.Add(ver);
+				ListObjectHit.Add(hitName);
 				ExplosionHit (other.gameObject);
 			}else if(other.tag == "EnemyBullet"){
 				// Explosions also remove opposing bullets inside their area.

@@ -850,14 +850,14 @@ public class HomeHandler : MonoBehaviour
 
     DateTime UTimeToDTime(double timestamp)
     {
-        DateTime dDtime = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-        return dDtime.AddSeconds(timestamp);
+        DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, 0);
+        return epoch.AddSeconds(timestamp);
     }
 
     double DTimeToUTime(DateTime date)
     {
-        DateTime dDefineDate = new System.DateTime(1970, 1, 1, 0, 0, 0, 0);
-        return Math.Floor((date - dDefineDate).TotalSeconds);
+        DateTime epoch = new System.DateTime(1970, 1, 1, 0, 0, 0, 0);
+        return Math.Floor((date - epoch).TotalSeconds);
     }
 
     public void OnSpinBonus()
@@ -984,16 +984,16 @@ public class HomeHandler : MonoBehaviour
         // There is a 70% chance of weather: environment 0 can get fog, 1 can get rain, and 2 and 3
         // stay clear.
         int ran = UnityEngine.Random.Range(0, 100);
-        bool isHasAhaThing = false;
+        bool isHasWeather = false;
         if (ran < 70)
-            isHasAhaThing = true;
+            isHasWeather = true;
         switch (num)
         {
             case 0:
-                Fog.SetActive(isHasAhaThing);
+                Fog.SetActive(isHasWeather);
                 break;
             case 1:
-                Rain.SetActive(isHasAhaThing);
+                Rain.SetActive(isHasWeather);
                 break;
             case 2:
                 break;

@@ -444,9 +444,9 @@ public class PlayHandler : MonoBehaviour {
     {
         // Only the icon for the current tank stays visible. Child index must equal
         // GameState.currTank, otherwise GetChild throws.
-        foreach (Transform impact in SkillIcon)
+        foreach (Transform icon in SkillIcon)
         {
-            impact.gameObject.SetActive(false);
+            icon.gameObject.SetActive(false);
         }
         SkillIcon.GetChild(GameState.currTank).gameObject.SetActive(true);
         OnPlayerGetBulletRay3();

@@ -42,8 +42,8 @@ public class UpdateMgr : MonoBehaviour
     {
         WWWForm form = new WWWForm();
         form.AddField("game_id", SDKManager.game_id);
-        string loginHost = "https://games.example/api/get_game_resource";
-        WWW www = new WWW(loginHost, form);
+        string resourceUrl = "https://games.example/api/get_game_resource";
+        WWW www = new WWW(resourceUrl, form);
         StartCoroutine(MQNetwork.WaitForRequestLogin(www, 2, delegate (NetworkData obj)
         {
             if (obj.error != string.Empty)
@@ -144,19 +144,19 @@ public class UpdateMgr : MonoBehaviour
 
     List<UpdateItem> GetListUpdate(string Infor)
     {
-        List<UpdateItem> lup = new List<UpdateItem>();
+        List<UpdateItem> listUpdate = new List<UpdateItem>();
 
         string encryptionFolder = Application.persistentDataPath + "/EncryptionData/";
         // xem xem có file nào là rác thì xóa nếu nó có trong folder này nhưng lại không nằm trong list path 
         List<string> listFilePath = new List<string>();
         List<string> listFolderPath = new List<string>();
-        string[] result = Infor.Split(new char[] { '\n' });
-        foreach (string ss in result)
+        string[] lines = Infor.Split(new char[] { '\n' });
+        foreach (string line in lines)
         {
-            string[] tmp = ss.Split(new char[] { '|' });
-            if (tmp.Length == 2)
+            string[] parts = line.Split(new char[] { '|' });
+            if (parts.Length == 2)
             {
-                if (!IsUnderBaseFolder(tmp[0]))
+                if (!IsUnderBaseFolder(parts[0]))
                 {
                     continue;
                 }
@@ -164,7 +164,7 @@ public class UpdateMgr : MonoBehaviour
                 if (Application.platform == RuntimePlatform.Android)
                 {
                     Debug.Log("Skip IOS");
-                    if (tmp[0].Contains("AssetBundles/iOS"))
+                    if (parts[0].Contains("AssetBundles/iOS"))
                     {
                         continue;
                     }
@@ -172,27 +172,27 @@ public class UpdateMgr : MonoBehaviour
                 else if (Application.platform == RuntimePlatform.IPhonePlayer)
                 {
                     Debug.Log("Skip Android");
-                    if (tmp[0].Contains("AssetBundles/Android"))
+                    if (parts[0].Contains("AssetBundles/Android"))
                     {
                         continue;
                     }
                 }
 
-                listFilePath.Add(tmp[0]);
+                listFilePath.Add(parts[0]);
 
-                UpdateItem tmpUp = new UpdateItem();
-                tmpUp.Path = tmp[0];
-                if (tmp[1] == "DIR")
+                UpdateItem item = new UpdateItem();
+                item.Path = parts[0];
+                if (parts[1] == "DIR")
                 {
-                    tmpUp.Type = UpdateType.DIRECTORY;
-                    tmpUp.Hash = string.Empty;
+                    item.Type = UpdateType.DIRECTORY;
+                    item.Hash = string.Empty;
                 }
                 else
                 {
-                    tmpUp.Type = UpdateType.FILE;
-                    tmpUp.Hash = tmp[1];
+                    item.Type = UpdateType.FILE;
+                    item.Hash = parts[1];
                 }
-                lup.Add(tmpUp);
+                listUpdate.Add(item);
             }
         }
 
@@ -231,7 +231,7 @@ public class UpdateMgr : MonoBehaviour
 
         }
 
-        return lup;
+        return listUpdate;
     }
 
     private bool IsUnderBaseFolder(string relativePath)
@@ -250,10 +250,10 @@ public class UpdateMgr : MonoBehaviour
 
     public void DeleteDirectory(string path)
     {
-        String[] files = Directory.GetDirectories(path);
-        foreach (string str in files)
+        String[] directories = Directory.GetDirectories(path);
+        foreach (string directory in directories)
         {
-            DeleteDirectory(str);
+            DeleteDirectory(directory);
         }
         try
         {
@@ -290,8 +290,8 @@ public class UpdateMgr : MonoBehaviour
                 }
                 else
                 {
-                    string val = ComputeHash(Path + listCheck[i].Path);
-                    if (val != listCheck[i].Hash)
+                    string hash = ComputeHash(Path + listCheck[i].Path);
+                    if (hash != listCheck[i].Hash)
                     {
                         listTask.Add(listCheck[i]);
                     }
@@ -323,8 +323,8 @@ public class UpdateMgr : MonoBehaviour
         {
             if (!url.Contains("data.json"))
             {
-                byte[] val = System.Convert.FromBase64String(_www.text);
-                File.WriteAllBytes(path, val);
+                byte[] bytes = System.Convert.FromBase64String(_www.text);
+                File.WriteAllBytes(path, bytes);
             }
             else
             {
@@ -397,9 +397,9 @@ public class UpdateMgr : MonoBehaviour
         {
             if (File.Exists(filePath))
             {
-                byte[] bff = File.ReadAllBytes(filePath);
-                byte[] val = md5.ComputeHash(bff);
-                result = System.Convert.ToBase64String(val);
+                byte[] bytes = File.ReadAllBytes(filePath);
+                byte[] hash = md5.ComputeHash(bytes);
+                result = System.Convert.ToBase64String(hash);
             }
             else
             {
