@@ -23,7 +23,7 @@ public class HomeTests : GameTest
         return output;
     }
 
-    // Job 5: windows fly in, the title twinkles, the sky and weather change every 4 s, background tanks drive down the roads.
+    // Windows fly in, the title twinkles, the sky and weather change every 4 s, background tanks drive down the roads.
     [Fact]
     public void HomeScreen()
     {
@@ -51,7 +51,7 @@ public class HomeTests : GameTest
         Assert.Contains(Object.FindObjectsOfType<EnemyController>(), e => e.transform.position.z < Scenes.StartZ - 1 && Enumerable.Range(0, 5).Any(r => System.Math.Abs(e.transform.position.x - Scenes.RoadX(r)) < 0.01f));
     }
 
-    // Job 6: the shop opens and closes; each tab's items show their localised name, about, info and cost.
+    // The shop opens and closes; each tab's items show their localised name, about, info and cost.
     [Fact]
     public void Shop()
     {
@@ -74,7 +74,7 @@ public class HomeTests : GameTest
         Assert.False(H.ShopBack_Button.activeSelf || H.Shop_Camera.activeSelf);
     }
 
-    // Job 7: buying a tank with coins, then equipping it; too few coins fail and an owned tank charges nothing.
+    // Buying a tank with coins, then equipping it; too few coins fail and an owned tank charges nothing.
     [Fact]
     public void BuyAndEquipTank()
     {
@@ -96,7 +96,7 @@ public class HomeTests : GameTest
         Assert.Equal("1 600 1100", $"{GameState.currTank} {GameState.coin} {string.Join("", GameState.ListActivePlayer)}");
     }
 
-    // Job 8: ammo packs bought with coins and kept; too few coins fail.
+    // Ammo packs bought with coins and kept; too few coins fail.
     [Fact]
     public void BuyAmmo()
     {
@@ -115,7 +115,7 @@ public class HomeTests : GameTest
         Assert.Equal("0 10 10 10", Figures());
     }
 
-    // Job 9: gold and remove-ads with money: unpaid fails and changes nothing; paid adds the gold or removes the ads.
+    // Gold and remove-ads with money: unpaid fails and changes nothing; paid adds the gold or removes the ads.
     [Fact]
     public void BuyGoldAndRemoveAds()
     {
@@ -137,7 +137,7 @@ public class HomeTests : GameTest
         Assert.Equal(1, AdMob.isAds);
     }
 
-    // Job 10: restore purchases: not supported on Android, nothing to restore on iOS.
+    // Restore purchases: not supported on Android, nothing to restore on iOS.
     [Fact]
     public void RestorePurchases()
     {
@@ -151,7 +151,7 @@ public class HomeTests : GameTest
         Assert.False(H.Load.activeSelf);
     }
 
-    // Job 11: the daily spin gives a prize that is kept, counts down 24 h and stays off when opened again within them.
+    // The daily spin gives a prize that is kept, counts down 24 h and stays off when opened again within them.
     [Fact]
     public void DailySpin()
     {
@@ -174,7 +174,7 @@ public class HomeTests : GameTest
         Assert.Equal(prize, Figures());
     }
 
-    // Job 12: settings from Home switch music, sound and control side, kept; closing returns Home (from Pause: PlayTests, job 26).
+    // Settings from Home switch music, sound and control side, kept; closing returns Home (from Pause: PlayTests).
     [Fact]
     public void Settings()
     {
@@ -190,7 +190,7 @@ public class HomeTests : GameTest
         Assert.Equal("0 0 1", $"{GameState.volumeBGM} {GameState.volumeSFX} {GameState.control}");
     }
 
-    // Job 13: every text the scripts ask for exists in the three languages; a change in settings updates the shop and prize texts.
+    // Every text the scripts ask for exists in the three languages; a change in settings updates the shop and prize texts.
     [Fact]
     public void Language()
     {
@@ -216,7 +216,7 @@ public class HomeTests : GameTest
         Assert.NotEqual("10 Ray3 Ammo", H.ListGiveName[0]);
     }
 
-    // Job 14: the leaderboard and achievements buttons open the platform's UIs.
+    // The leaderboard and achievements buttons open the platform's UIs.
     [Fact]
     public void LeaderboardAndAchievements()
     {
@@ -227,7 +227,7 @@ public class HomeTests : GameTest
         Assert.True(Logged("Social.ShowAchievementsUI"));
     }
 
-    // Job 15: the Facebook button signs in with read permissions (the stand-in refuses).
+    // The Facebook button signs in with read permissions (the stand-in refuses).
     [Fact]
     public void FacebookSignIn()
     {
@@ -237,7 +237,7 @@ public class HomeTests : GameTest
         Assert.True(Logged("Facebook login error: Not signed in"));
     }
 
-    // Job 16: install reward lists the server's apps with icons, points and installed state; choosing one opens its store page; coming back checks it.
+    // Install reward lists the server's apps with icons, points and installed state; choosing one opens its store page; coming back checks it.
     [Fact]
     public void InstallReward()
     {
@@ -257,7 +257,7 @@ public class HomeTests : GameTest
         Assert.True(Logged("Missing App!"));
     }
 
-    // Job 17: the cross-promotion ad shows by screen shape, with store, more-games and a close button that appears after its time.
+    // The cross-promotion ad shows by screen shape, with store, more-games and a close button that appears after its time.
     [Fact]
     public void CrossPromotionAd()
     {
@@ -301,7 +301,7 @@ public class HomeTests : GameTest
         ShowsAfterRetry();
     }
 
-    // Job 18: the banner shows in shop, spin, settings, pause and game over only; an interstitial every third game over; remove-ads stops both (the video: PlayTests, job 28).
+    // The banner shows in shop, spin, settings, pause and game over only; an interstitial every third game over; remove-ads stops both (the video: PlayTests).
     [Fact]
     public void Ads()
     {

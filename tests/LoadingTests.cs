@@ -30,7 +30,7 @@ public class LoadingTests : GameTest
         Do("wait 3");
     }
 
-    [Fact] // Job 1: the first launch downloads the resources over https and opens Home, the next downloads nothing; the server down or failing before and after.
+    [Fact] // The first launch downloads the resources over https and opens Home, the next downloads nothing; the server down or failing before and after.
     public void ResourceUpdate()
     {
         StopServer();
@@ -64,7 +64,7 @@ public class LoadingTests : GameTest
         Assert.NotNull(Live<HomeHandler>());
     }
 
-    [Fact] // Job 2: Retry hides itself and tries the update again.
+    [Fact] // Retry hides itself and tries the update again.
     public void RetryTriesAgain()
     {
         StopServer();
@@ -77,7 +77,7 @@ public class LoadingTests : GameTest
         Assert.NotNull(Live<HomeHandler>());
     }
 
-    [Fact] // Job 3: the loading bar fills a step at a time and wraps back to the first step.
+    [Fact] // The loading bar fills a step at a time and wraps back to the first step.
     public void LoadingBarFillsAndWraps()
     {
         StopServer();
@@ -92,7 +92,7 @@ public class LoadingTests : GameTest
         Assert.StartsWith("0.1 0.2 0.3 0.4 0.5 0.6 0.7 0.8 0.9 1 0.1 0.2", string.Join(" ", fills.ConvertAll(f => Math.Round(f, 3))));
     }
 
-    [Fact] // Job 4: the first launch writes the defaults, a later one reads them back; isTest and isReset as the inspector says.
+    [Fact] // The first launch writes the defaults, a later one reads them back; isTest and isReset as the inspector says.
     public void PlayerStateIsKept()
     {
         Launch();
@@ -118,7 +118,7 @@ public class LoadingTests : GameTest
         Assert.Contains("coin 0, ammo ray3 0 artillery 0 rocket 0, tank 0, unlocked [1,0,0,0]", Do("show"));
     }
 
-    [Fact] // Job 19: Space saves a numbered screenshot.
+    [Fact] // Space saves a numbered screenshot.
     public void SpaceTakesScreenshots()
     {
         Launch();
@@ -126,7 +126,7 @@ public class LoadingTests : GameTest
         Assert.True(File.Exists(Local("ScreenShot_0.png")) && File.Exists(Local("ScreenShot_1.png")));
     }
 
-    [Fact] // Job 29: DontDestroy, AutoRotation, AnimationController, DespawnAfterSeconds, ProGrids and BoderController in the scenes.
+    [Fact] // DontDestroy, AutoRotation, AnimationController, DespawnAfterSeconds, ProGrids and BoderController in the scenes.
     public void PartsWorkInTheScenes()
     {
         Game.Setup();

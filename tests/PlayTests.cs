@@ -25,7 +25,7 @@ public class PlayTests : GameTest
         return e;
     }
 
-    // Job 20: Play clears the background tanks, flies the controls in, shows the equipped tank and starts wave 1.
+    // Play clears the background tanks, flies the controls in, shows the equipped tank and starts wave 1.
     [Fact]
     public void PlayStartsWaveOne()
     {
@@ -41,7 +41,7 @@ public class PlayTests : GameTest
         Assert.Equal("Wave 1", P.lbl_MessageNewWave.text);
     }
 
-    // Job 21: waves of the right tanks 1 to 2.9 s apart and 3 s after each wave's start, wave 5's boss last on road 2 and angry below half HP, labels, kill bar, the sky after the boss.
+    // Waves of the right tanks 1 to 2.9 s apart and 3 s after each wave's start, wave 5's boss last on road 2 and angry below half HP, labels, kill bar, the sky after the boss.
     [Fact]
     public void WavesSpawnEndAndBringABoss()
     {
@@ -76,7 +76,7 @@ public class PlayTests : GameTest
         Assert.True(HomeHandler.Instance.ListTextureBackground[1].color.a >= 1);
     }
 
-    // Job 22: a tap moves and shoots, the shoot button, special shots while ammo lasts (a rocket with none fires nothing), the skill at full energy.
+    // A tap moves and shoots, the shoot button, special shots while ammo lasts (a rocket with none fires nothing), the skill at full energy.
     [Fact]
     public void ControlsMoveShootAndSpendAmmo()
     {
@@ -101,7 +101,7 @@ public class PlayTests : GameTest
         Assert.False(GameState.isUsingSkill);
     }
 
-    // Job 23: two shots kill a tank for its points, one energy and an item.
+    // Two shots kill a tank for its points, one energy and an item.
     [Fact]
     public void ShotsKillATankForScoreEnergyAndAnItem()
     {
@@ -119,7 +119,7 @@ public class PlayTests : GameTest
         Assert.True(item.position.z < z);
     }
 
-    // Job 24: items the tank drives into: coin +10, health, shield, one of each ammo, saved.
+    // Items the tank drives into: coin +10, health, shield, one of each ammo, saved.
     [Fact]
     public void ItemsGiveCoinHealthShieldAndAmmo()
     {
@@ -136,7 +136,7 @@ public class PlayTests : GameTest
         Assert.Equal((10, 1, 1, 1), (GameState.coin, GameState.currAmmoRay3, GameState.currAmmoArtillery, GameState.currAmmoRocket));
     }
 
-    // Job 25: an escape ends the game with records; reviving needs the price in coins (too few: nothing) and clears the road, a death ends it again, replay, home.
+    // An escape ends the game with records; reviving needs the price in coins (too few: nothing) and clears the road, a death ends it again, replay, home.
     [Fact]
     public void GameOverRecordsReviveReplayAndHome()
     {
@@ -172,7 +172,7 @@ public class PlayTests : GameTest
         Assert.Equal((10, 1), (GameState.highestScore, GameState.highestWave));
     }
 
-    // Job 26: pause freezes play, settings open from pause and close back to it, resume, home from pause.
+    // Pause freezes play, settings open from pause and close back to it, resume, home from pause.
     [Fact]
     public void PauseSettingsResumeAndHome()
     {
@@ -196,7 +196,7 @@ public class PlayTests : GameTest
         Assert.Null(GameObject.Find("PlayerTank0"));
     }
 
-    // Job 27: sharing from game over signs in to Facebook first; the stand-in refuses, so nothing is posted.
+    // Sharing from game over signs in to Facebook first; the stand-in refuses, so nothing is posted.
     [Fact]
     public void ShareFromGameOverSignsInFirst()
     {
@@ -207,7 +207,7 @@ public class PlayTests : GameTest
         Assert.False(Logged("me/photos"));
     }
 
-    // Job 28: a video watched from game over adds 50 coins, saved and shown.
+    // A video watched from game over adds 50 coins, saved and shown.
     [Fact]
     public void WatchAdFromGameOverPays()
     {
